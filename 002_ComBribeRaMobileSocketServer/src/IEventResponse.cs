@@ -1,0 +1,11 @@
+namespace Com.BribeRa.Mobile.SocketServer
+{
+    using System;
+
+    public interface IEventResponse
+    {
+        string GetEventType();
+
+        Object GetResponse();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Com.BribeRa.Mobile.Theme.Models
+{
+    public enum ThemeType
+    {
+        Default,
+        BribeRaCorporate,
+        BribeRaGreen
+    }
+}

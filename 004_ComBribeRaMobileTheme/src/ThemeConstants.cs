@@ -1,0 +1,43 @@
+namespace Com.BribeRa.Mobile.Theme
+{
+    public static class ThemeConstants
+    {
+        //ColorKeys
+        public const string PrimaryColorKey               =     "PrimaryColor";
+        public const string PrimaryDarkColorKey           =     "PrimaryDarkColor";
+        public const string AccentColorKey                =     "AccentColor";
+        public const string BackgroundColorKey            =     "PageBackground";
+        public const string HeaderTextColorKey            =     "HeaderText";
+        public const string PageTextColorKey              =     "PageText";
+        public const string ButtonTextColorKey            =     "ButtonText";
+        public const string OverlaySolidColorKey          =     "OverlaySolid";
+        public const string OverlayOpaqueColorKey         =     "OverlayOpaque";
+        public const string ListViewSeparatorColorKey     =     "ListViewSeparatorColor";
+        //OtherKeys
+        public const string InnerPaddingKey               =      "InnerPadding";
+        public const string OuterPaddingKey               =      "OuterPadding";
+        public const string FrameOutlineColorKey          =      "FrameOutlineColor";
+        public const string FrameHasShadowKey             =      "FrameHasShadow";
+        public const string ModalTopPaddingKey            =      "ModelTopPadding";
+
+        //StyleKeys
+        public const string ModalPageKey                  =      "ModalPage";
+        public const string NavigationPageKey             =      "NavigationPage";
+        public const string PageScrollContainerKey        =      "PageScrollContainer";
+        public const string PageStackContainerKey         =      "PageStackContainer";
+        public const string PageFrameContentKey           =      "PageFrameContent";
+        public const string PageStackContentKey           =      "PageStackContent";
+        public const string SectionTextKey                =      "SectionText";
+        public const string PageHeaderTextKey             =      "PageHeaderText";
+        public const string PrimaryColorTextKey           =      "PrimaryColorText";
+        public const string NavHeaderTextKey              =      "NavHeaderText";
+        public const string CopyrightTextKey              =      "CopyrightText";
+        public const string ErrorTextKey                  =      "ErrorText";
+        public const string ListGroupHeaderTextKey        =      "ListGroupHeaderText";
+        public const string ListGroupHeaderKey            =      "ListGroupHeader";
+        public const string PrimaryColorBackgroundKey     =      "PrimaryColorBackground";
+        public const string EntryLabelKey                 =      "EntryLabel";
+        public const string SecondaryButtonKey            =      "SecondaryButton";
+        public const string SecondaryButtonDestructiveKey =      "SecondaryButtonDestructive";
+    }
+}

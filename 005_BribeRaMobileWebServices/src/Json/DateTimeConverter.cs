@@ -1,0 +1,71 @@
+/*
+ * Serializes DateTime values as text in one fixed month/day/year, 12-hour pattern and reads them
+ * back leniently; model classes attach it through JsonConverter attributes on their timestamp
+ * properties.
+ */
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace BribeRa.Mobile.WebServices.Json
+{
+	/// <summary>
+	/// Converts to and from the JSON type using the JSON DateTime converter.
+	/// </summary>
+	public class DateTimeConverter : DateTimeConverterBase
+	{
+	    /// <summary>
+	    /// No culture is passed, so the AM/PM marker and date separator follow the current culture;
+	    /// 14:05:09 writes as 2:05:09 PM under English settings.
+	    /// </summary>
+	    private const string Format = "M/d/yyyy h:mm:ss tt";
+
+		/// <summary>
+		/// Writes the specified value to the JSON response.
+		/// </summary>
+		/// <param name="writer">
+		/// A <see cref="JsonWriter"/> to write responses.
+		/// </param>
+		/// <param name="value">
+		/// A generic object containing the response's data.
+		/// </param>
+		/// <param name="serializer">
+        /// A generic serializer using the current system settings.
+		/// </param>
+		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+		{
+            writer.WriteValue(((DateTime)value).ToString(Format));
+		}
+
+		/// <summary>
+		/// Reads the specified reader retrieved from a JSON response.
+		/// </summary>
+		/// <returns>
+		/// The read.
+		/// </returns>
+		/// <param name='reader'>
+		/// Reader.
+		/// </param>
+		/// <param name='objectType'>
+		/// Object type.
+		/// </param>
+		/// <param name='existingValue'>
+		/// Existing value.
+		/// </param>
+		/// <param name='serializer'>
+		/// Serializer.
+		/// </param>
+		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+		{
+			if (reader.Value == null)
+			{
+				return null;
+			}
+
+			DateTime converted;
+			// Parsing uses the current culture rather than Format, and text that fails to parse
+			// yields the current local time instead of an exception.
+			return DateTime.TryParse(reader.Value.ToString(), out converted) ? converted : DateTime.Now;
+		}
+	}
+}

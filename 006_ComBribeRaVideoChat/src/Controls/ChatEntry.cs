@@ -1,0 +1,13 @@
+using Com.BribeRa.VideoChat.Util;
+using Xamarin.Forms;
+
+namespace Com.BribeRa.VideoChat.Controls
+{
+    public class ChatEntry : Entry
+    {
+        public ChatEntry()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Com.BribeRa.VideoChat.Controls
+{
+    public class LabelWithLinks : Label
+    {
+        public LabelWithLinks()
+        {
+        }
+    }
+}

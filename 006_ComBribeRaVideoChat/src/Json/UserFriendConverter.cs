@@ -1,0 +1,31 @@
+using System;
+using Newtonsoft.Json;
+using Com.BribeRa.VideoChat.Models;
+using Newtonsoft.Json.Converters;
+
+namespace Com.BribeRa.VideoChat.Json
+{
+    public class UserFriendConverter : CustomCreationConverter<UserFriend>
+    {
+        public override UserFriend Create(Type objectType)
+        {
+            return new UserFriend();
+        }
+
+        public override bool CanConvert(Type type)
+        {
+            return true;
+        }
+
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            var call = base.ReadJson(reader, objectType, existingValue, serializer) as UserFriend;
+            if (call != null)
+            {
+                call.FlattenJson();
+            }
+
+            return call;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Com.BribeRa.VideoChat.Theme;
+
+namespace Com.BribeRa.VideoChat.Pages
+{
+    public class LargeTitleNavigationPage : NavigationPage
+    {
+        public LargeTitleNavigationPage()
+        {
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.NavigationPage.SetPrefersLargeTitles(On<iOS>(), false);
+            setTheme();
+        }
+
+        public LargeTitleNavigationPage(Page page) : base(page)
+        {
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.NavigationPage.SetPrefersLargeTitles(On<iOS>(), false);
+            setTheme();
+        }
+
+        private void setTheme()
+        {
+            if ("iOS".Equals(Device.RuntimePlatform))
+            {
+                BarBackgroundColor = Color.FromHex("#F9F9F9");
+                BarTextColor = ThemeHelper.Theme.AccentColor;
+            }
+        }
+    }
+}

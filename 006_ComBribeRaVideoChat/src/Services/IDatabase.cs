@@ -1,0 +1,12 @@
+/*
+ * Platform service that supplies the SQLite connection used for the local tables.
+ */
+using SQLite.Net;
+
+namespace Com.BribeRa.VideoChat.Services
+{
+  public interface IDatabase
+  {
+    SQLiteConnection GetConnection();
+  }
+}

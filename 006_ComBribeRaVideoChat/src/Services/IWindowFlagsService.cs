@@ -1,0 +1,9 @@
+namespace Com.BribeRa.VideoChat.Services
+{
+	public interface IWindowFlagsService
+	{
+		void FullScreen();
+
+		void RestoreNavigation();
+	}
+}

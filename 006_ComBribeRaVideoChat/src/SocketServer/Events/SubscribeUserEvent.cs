@@ -1,0 +1,7 @@
+namespace Com.BribeRa.VideoChat.SocketServer.Events
+{
+    public class SubscribeUserEvent : VideoChatSocketMessage
+    {
+        public SubscribeUserEvent(string channel) : base(channel) { }
+    }
+}

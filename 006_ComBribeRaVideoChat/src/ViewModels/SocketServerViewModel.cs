@@ -1,0 +1,89 @@
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Com.BribeRa.VideoChat.Models;
+using Com.BribeRa.VideoChat.Models.Core;
+using Com.BribeRa.VideoChat.Resources;
+using Com.BribeRa.VideoChat.Helpers;
+using Com.BribeRa.VideoChat.SocketServer.Core;
+using Com.BribeRa.VideoChat.Analytics;
+
+namespace Com.BribeRa.VideoChat.ViewModels
+{
+    public class SocketServerViewModel : VideoChatWebServiceViewModel
+    {
+        public SocketServerViewModel()
+        {
+        }
+
+        public void AddSocketEventHandler(EventReceivedHandler handler)
+        {
+            VideoChatApp.SocketServer.EventReceived += handler;
+        }
+
+        public void RemoveSocketEventHandler(EventReceivedHandler handler)
+        {
+            VideoChatApp.SocketServer.EventReceived -= handler;
+        }
+
+        public async Task<VideoChatRoom> FindRoomFromId(string roomId)
+        {
+            IsLoading = true;
+            var getRoom = await Get<VideoChatRoom>($"https://vc-services.example/calls/{roomId}?include[]=callMembers", "FindRoomFromId");
+            if (getRoom == null || getRoom.IsError)
+            {
+                if (getRoom != null && getRoom.Code == 403)
+                {
+                    VideoChatApp.Error(AppResources.RoomRequiresPassword);
+                } else
+                {
+                    VideoChatApp.Message(AppResources.UrlLaunchRoomNotFound);
+                }
+                IsLoading = false;
+                return null;
+            } else
+            {
+                IsLoading = false;
+                return getRoom;
+            }
+        }
+
+        public void UpdateFmToken(string token)
+        {
+            Settings.FmDeviceToken = token;
+            if (VcUser != null)
+            {
+                AnalyticsHelper.JustLog("RegisterFcm", null);
+                Post<WebServiceError>($"https://vc-services.example/user/devices/{token}", new System.Collections.Generic.KeyValuePair<string, string>[] { }, "UpdateFmToken");
+            }
+        }
+
+        public void UpdateApnsToken(string apns)
+        {
+            Settings.ApnsDeviceToken = apns;
+            if (VcUser != null)
+            {
+                AnalyticsHelper.JustLog("RegisterApns", null);
+                var keyValues = new System.Collections.Generic.KeyValuePair<string, string>[] { new System.Collections.Generic.KeyValuePair<string, string>("apsId", apns)};
+                Post<WebServiceError>($"https://vc-services.example/user/devices/{Settings.FmDeviceToken}", keyValues, "UpdateApnsToken");
+            }
+        }
+
+        public void DeleteFmToken()
+        {
+            if (Settings.FmDeviceToken != null)
+            {
+                Delete<WebServiceError>($"https://vc-services.example/user/devices/{Settings.FmDeviceToken}", "DeleteFmToken");
+            }
+        }
+        
+        public async Task RefreshCurrentUser()
+        {
+            var response = await Get<VideoChatUser>($"https://vc-services.example/user", "RefreshCurrentUser");
+            if (!response.IsError)
+            {
+                VideoChatApp.VcUser = response;
+                Settings.User = response;
+            }
+        }
+    }
+}

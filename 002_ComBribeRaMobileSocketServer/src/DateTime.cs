@@ -154,7 +154,7 @@ namespace Com.BribeRa.Mobile.SocketServer
             Object item;
             lock (this.Lock)
             {
-                int count = this.Queue.Count;
+                this.Count = this.Queue.Count;
                 item = this.Queue.Dequeue();
             }
 

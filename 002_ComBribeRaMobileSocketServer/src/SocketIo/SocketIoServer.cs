@@ -1,7 +1,7 @@
 namespace Com.BribeRa.Mobile.SocketServer.SocketIo
 {
     using System;
-    using Quobject.Collections.Immutable;
+    using System.Collections.Immutable;
     using Com.BribeRa.Mobile.SocketServer;
     using Quobject.EngineIoClientDotNet.Client.Transports;
     using Quobject.SocketIoClientDotNet.Client;

@@ -1,0 +1,20 @@
+using System;
+
+namespace Examples
+{
+    /// <summary>
+    /// One short example a library part: dotnet run --project examples -- &lt;part&gt;
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                default:
+                    Console.WriteLine("usage: dotnet run --project examples -- <part>");
+                    return 1;
+            }
+        }
+    }
+}

@@ -11,6 +11,12 @@ namespace Examples
         {
             switch (args.Length > 0 ? args[0] : "")
             {
+                case "pages":
+                    PagesExample.Run();
+                    return 0;
+                case "theme":
+                    ThemeExample.Run();
+                    return 0;
                 default:
                     Console.WriteLine("usage: dotnet run --project examples -- <part>");
                     return 1;

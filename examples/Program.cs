@@ -11,11 +11,17 @@ namespace Examples
         {
             switch (args.Length > 0 ? args[0] : "")
             {
+                case "socket":
+                    SocketExample.Run();
+                    return 0;
                 case "pages":
                     PagesExample.Run();
                     return 0;
                 case "theme":
                     ThemeExample.Run();
+                    return 0;
+                case "webservices":
+                    WebServicesExample.Run();
                     return 0;
                 default:
                     Console.WriteLine("usage: dotnet run --project examples -- <part>");

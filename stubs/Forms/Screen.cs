@@ -152,6 +152,7 @@ namespace Xamarin.Forms.TextScreen
         {
             Width = width;
             Height = height;
+            TextPlatform.Init();
             TextPlatform.MainThread.Invoke(() =>
             {
                 laidOut = null;

@@ -11,6 +11,9 @@ namespace Examples
         {
             switch (args.Length > 0 ? args[0] : "")
             {
+                case "liveswitch":
+                    LiveSwitchExample.Run();
+                    return 0;
                 default:
                     Console.WriteLine("usage: dotnet run --project examples -- <part>");
                     return 1;

@@ -244,7 +244,7 @@ namespace VALMEBEX.LiveSwitch.Android
                         {
                             selectedFrameRate = range;
                             selectedFrameRateDifference = diff;
-                            selectedFrameRateValue = selectedFrameRate[0] + (selectedFrameRate[1] - selectedFrameRate[0]) / 2;
+                            selectedFrameRateValue = (selectedFrameRate[0] + (selectedFrameRate[1] - selectedFrameRate[0]) / 2) / 1000;
                         }
                     }
                     if (selectedFrameRate != null)

@@ -17,7 +17,7 @@ namespace VALMEBEX.LiveSwitch.Android
             string[] messages;
             if (logEvent.Message.Length > 2000)
             {
-                messages = logEvent.Message.Split(new string[] { "\\r\\n" }, StringSplitOptions.RemoveEmptyEntries);
+                messages = logEvent.Message.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             }
             else
             {

@@ -23,6 +23,9 @@ namespace Examples
                 case "webservices":
                     WebServicesExample.Run();
                     return 0;
+                case "liveswitch":
+                    LiveSwitchExample.Run();
+                    return 0;
                 default:
                     Console.WriteLine("usage: dotnet run --project examples -- <part>");
                     return 1;

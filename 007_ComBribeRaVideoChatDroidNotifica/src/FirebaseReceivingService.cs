@@ -159,7 +159,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 var notificationManager = (NotificationManager)GetSystemService(NotificationService);
 
                 string channelName = GetString(Resource.String.default_video_channel_name);
-                var notificationChannel = new NotificationChannel(id, channelName, Importance.High);
+                var notificationChannel = new NotificationChannel(id, channelName, NotificationImportance.High);
                 notificationManager.CreateNotificationChannel(notificationChannel);
             }
 
@@ -196,7 +196,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 var notificationManager = (NotificationManager)GetSystemService(NotificationService);
 
                 string channelName = GetString(Resource.String.default_chat_channel_name);
-                var notificationChannel = new NotificationChannel(channelId, channelName, Importance.High);
+                var notificationChannel = new NotificationChannel(channelId, channelName, NotificationImportance.High);
                 notificationManager.CreateNotificationChannel(notificationChannel);
             }
 
@@ -235,7 +235,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 var notificationManager = (NotificationManager)GetSystemService(NotificationService);
 
                 string channelName = GetString(Resource.String.default_friend_request_channel_name);
-                var notificationChannel = new NotificationChannel(channelId, channelName, Importance.High);
+                var notificationChannel = new NotificationChannel(channelId, channelName, NotificationImportance.High);
                 notificationManager.CreateNotificationChannel(notificationChannel);
             }
 

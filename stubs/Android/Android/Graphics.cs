@@ -1,4 +1,5 @@
-// Stand-in for android.graphics: bitmaps holding real ARGB_8888 pixels (R, G, B, A bytes in memory), colours, image formats, drawables.
+// Stand-in for android.graphics: bitmaps holding real ARGB_8888 pixels (R, G, B, A bytes in memory), colours, image formats, drawables; a bitmap factory that reads a PNG's size and leaves its pixels blank.
+using System.Buffers.Binary;
 using Java.Nio;
 
 namespace Android.Graphics
@@ -80,6 +81,26 @@ namespace Android.Graphics
         public sealed class Config : Java.Lang.Object
         {
             public static readonly Config Argb8888 = new Config();
+        }
+    }
+
+    public static class BitmapFactory
+    {
+        private static readonly byte[] pngSignature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+
+        /// <summary>
+        /// A PNG gives a blank bitmap of its width and height (from its header); pixels are not decoded. Other data gives null, as data that can't be decoded does.
+        /// </summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        {
+            var header = new System.ReadOnlySpan<byte>(data, offset, length);
+            if (length < 24 || !System.MemoryExtensions.SequenceEqual(header.Slice(0, 8), pngSignature))
+            {
+                return null;
+            }
+            var width = BinaryPrimitives.ReadInt32BigEndian(header.Slice(16, 4));
+            var height = BinaryPrimitives.ReadInt32BigEndian(header.Slice(20, 4));
+            return Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
         }
     }
 }

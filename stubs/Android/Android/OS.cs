@@ -1,4 +1,4 @@
-// Stand-in for android.os: the platform version, the main thread's looper and its handler, and the monotonic clock.
+// Stand-in for android.os: the platform version, the main thread's looper and its handler, the monotonic clock, and the bundle an activity is created with.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -8,6 +8,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        O = 26,
         Q = 29
     }
 
@@ -74,6 +75,10 @@ namespace Android.OS
             looper.Post(action);
             return true;
         }
+    }
+
+    public class Bundle : Java.Lang.Object
+    {
     }
 
     public static class SystemClock

@@ -28,6 +28,11 @@ namespace Android.Util
             Write("D", tag, format, args);
         }
 
+        public static void Debug(string tag, string msg)
+        {
+            Write("D", tag, "{0}", new object[] { msg });
+        }
+
         public static void Info(string tag, string format, params object[] args)
         {
             Write("I", tag, format, args);

@@ -24,7 +24,6 @@ using Xamarin.Forms;
 
 namespace Com.BribeRa.VideoChat
 {
-	[Xamarin.Forms.Xaml.XamlFilePath("VideoChatApp.xaml")]
 	public partial class VideoChatApp : Application
 	{
 		/// <summary>
@@ -259,6 +258,15 @@ namespace Com.BribeRa.VideoChat
 		{
 			(VideoChatApp.Current).MainPage.DisplayAlert(AppResources.Error, message, AppResources.Ok);
         }
+
+		/// <summary>
+		/// Reports an exception that a view model caught and did not expect, and shows its message.
+		/// </summary>
+		public static void UnhandledException(Exception exception)
+		{
+			AnalyticsHelper.Report("UnhandledException", exception);
+			Error(exception.Message);
+		}
 
 		public static async Task Message(string message)
 		{

@@ -6,11 +6,10 @@ using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Services;
 using Xamarin.Forms;
-using SQLite.Net;
+using SQLite;
 using Com.BribeRa.VideoChat.Analytics;
 using Xamarin.Essentials;
 
-using SQLite.Net.Interop;
 
 namespace Com.BribeRa.VideoChat.Database
 {

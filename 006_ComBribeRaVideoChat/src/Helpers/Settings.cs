@@ -82,11 +82,11 @@ namespace Com.BribeRa.VideoChat.Helpers
             set => Preferences.Set(JoinMeetingNameKey, value);
         }
 
-        public static int DatabaseVersion
+        public static int? DatabaseVersion
         {
-            get => Preferences.Get(DatabaseVersionKey, DatabaseVersionDefault);
+            get => Preferences.ContainsKey(DatabaseVersionKey) ? Preferences.Get(DatabaseVersionKey, DatabaseVersionDefault) : (int?)null;
 
-            set => Preferences.Set(DatabaseVersionKey, value);
+            set => Preferences.Set(DatabaseVersionKey, value ?? DatabaseVersionDefault);
         }
 
         public static string FmDeviceToken

@@ -6,7 +6,7 @@ using Com.BribeRa.VideoChat.Util;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.Theme;
 using Xamarin.Forms;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Models
 {

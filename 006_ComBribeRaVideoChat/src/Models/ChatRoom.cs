@@ -6,7 +6,7 @@ using Com.BribeRa.VideoChat.Resources;
 using System.Collections.Generic;
 using System.Linq;
 using Com.BribeRa.VideoChat.Util;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Models
 {

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using Com.BribeRa.VideoChat.Util;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Models
 {

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using Com.BribeRa.VideoChat.Util;
 using Com.BribeRa.VideoChat.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Models
 {

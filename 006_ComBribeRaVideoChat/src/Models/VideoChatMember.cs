@@ -5,7 +5,6 @@
  * matching icon property. The flags are plain auto-properties, so these methods are the only path
  * that updates a bound icon.
  */
-using Com.BribeRa.VideoChat.VideoChat;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

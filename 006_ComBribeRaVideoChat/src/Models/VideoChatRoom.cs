@@ -5,7 +5,6 @@
  * ToJObject builds an outgoing body by hand, leaving out Password and Members.
  */
 using System.Collections.Generic;
-using Com.BribeRa.VideoChat.VideoChat;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -9,7 +9,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Models
 {

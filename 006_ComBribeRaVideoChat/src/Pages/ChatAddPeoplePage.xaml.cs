@@ -17,7 +17,7 @@ namespace Com.BribeRa.VideoChat.Pages
 			InitializeComponent ();
 			AnalyticsHelper.SetScreenName (GetType ().Name, GetType ()?.ToString () + ".cs");
 			AnalyticsHelper.JustLog ("ChatAddPeoplePageInitializing");
-			ViewModel = new ChatAddPeoplePageViewModel (chatRoom: chatRoom);
+			ViewModel = new ChatAddPeoplePageViewModel (conversation: chatRoom);
 			BindingContext = ViewModel;
 			NavigationPage.SetBackButtonTitle (this, "");
 			setupToolbarItems ();
@@ -63,7 +63,7 @@ namespace Com.BribeRa.VideoChat.Pages
 		{
 			var control = e as SearchBar;
 			var text = control.Text != null ? control.Text.ToLower () : "";
-			ViewModel.FilterContacts (query: text);
+			ViewModel.FilterContacts (filter: text);
 		}
 
 		void CheckboxToggled(object sender, CheckedChangedEventArgs args) {

@@ -9,6 +9,7 @@ using BribeRa.Mobile.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Com.BribeRa.VideoChat.Pages
 {

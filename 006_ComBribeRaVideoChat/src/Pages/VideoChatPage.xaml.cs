@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+using static Xamarin.Forms.NavigationPage;
 
 using BribeRa.Mobile.Pages;
 

@@ -1,7 +1,7 @@
 /*
  * Platform service that supplies the SQLite connection used for the local tables.
  */
-using SQLite.Net;
+using SQLite;
 
 namespace Com.BribeRa.VideoChat.Services
 {

@@ -1,8 +1,9 @@
+using Com.BribeRa.Mobile.Theme.Models;
 using Xamarin.Forms;
 
 namespace Com.BribeRa.VideoChat.Theme
 {
-    public class BribeRaVideoChatTheme : BaseTheme
+    public class BribeRaVideoChatTheme : BaseTheme, ITheme
     {
         public const string PrimaryColorHex = "#303840";
         public const string IosToolbarColor = "#F9F9F9";

@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.SocketServer.Events;
-using FFImageLoading;
-using FFImageLoading.Helpers;
 using FFImageLoading.Transformations;
 using Xamarin.Forms;
 

@@ -148,7 +148,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             {
                 case "call:members:toggle-media":
                     {
-                        var response = args.Response.GetResponse().ToObject<OwnerMediaEvent>();
+                        var response = ((JObject) args.Response.GetResponse()).ToObject<OwnerMediaEvent>();
                         if (Equals(response?.Data?.RequesterId, VideoChatApp.VcUser.Id))
                         {
                             break;
@@ -181,7 +181,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 case "call:members:ban":
                 case "call:members:kick":
                     {
-                        var response = args.Response.GetResponse().ToObject<BanCallEvent>();
+                        var response = ((JObject) args.Response.GetResponse()).ToObject<BanCallEvent>();
                         if (Equals(response?.Data?.UserId, VideoChatApp.VcUser.Id))
                         {
                             MessagingCenter.Send(this, "remove.from.video.chat");

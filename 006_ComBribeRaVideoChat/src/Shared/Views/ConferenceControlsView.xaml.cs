@@ -1,4 +1,3 @@
-using FFImageLoading;
 using System;
 using System.Collections.Generic;
 using Com.BribeRa.VideoChat.ViewModels;

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using Com.BribeRa.VideoChat.Model;
 using Com.BribeRa.VideoChat.ViewModels;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Com.BribeRa.VideoChat.SocketServer.Response;
 
 namespace Com.BribeRa.VideoChat.SocketServer.Core
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Quobject.Collections.Immutable;
+using System.Collections.Immutable;
 using Quobject.SocketIoClientDotNet.Client;
 using SIO = Quobject.SocketIoClientDotNet.Client;
 

@@ -25,6 +25,7 @@ namespace Com.BribeRa.VideoChat.Resources
         public static string CallDecline => ResourceManager.GetString(nameof(CallDecline), Culture);
         public static string CalleeUnavailable => ResourceManager.GetString(nameof(CalleeUnavailable), Culture);
         public static string Cancel => ResourceManager.GetString(nameof(Cancel), Culture);
+        public static string Chat => ResourceManager.GetString(nameof(Chat), Culture);
         public static string ChatDisconnectMessage => ResourceManager.GetString(nameof(ChatDisconnectMessage), Culture);
         public static string ChoosePeople => ResourceManager.GetString(nameof(ChoosePeople), Culture);
         public static string ChooseProfilePicture => ResourceManager.GetString(nameof(ChooseProfilePicture), Culture);

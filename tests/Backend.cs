@@ -87,6 +87,16 @@ namespace Tests
             return answer["result"] ?? answer["error"];
         }
 
+        /// <summary>Asks again for up to ten seconds until the condition holds.</summary>
+        public static bool Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            return condition();
+        }
+
         /// <summary>Signs a new user up and logs in; gives the user's id and session token.</summary>
         public static (int Id, string Token) SignUp(string username, string password = "secret1")
         {

@@ -28,7 +28,7 @@ namespace Com.BribeRa.VideoChat
 			// a session.
 			if(VcUser != null)
 			{
-				SocketServer.Connect("ws://vc-services.example", 80, 5);
+				SocketServer.Connect(Constants.WebServices.SocketServer, Constants.WebServices.SocketServerPort, 5);
 				this.MainPage = new LargeTitleNavigationPage(new MainPage(args.VideoChatHash, args.ConversationHash));
 				// The hash is cleared only inside the permission callback. If the room is not
 				// found or permission is refused, it stays set and is retried on the next login.

@@ -360,6 +360,12 @@ namespace Xamarin.Forms.TextScreen
                     WalkTable(table, items);
                     return;
             }
+            if (item != null && element is VisualElement disabled && !disabled.IsEnabled)
+            {
+                item.Line += " (disabled)";
+                item.Tap = null;
+                item.Type = null;
+            }
             if (item != null)
             {
                 if (row != null)

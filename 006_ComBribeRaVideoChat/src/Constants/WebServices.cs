@@ -1,5 +1,5 @@
 /*
- * Builds every chat-service endpoint at compile time by joining VcHost with a path, so changing
+ * Builds every chat-service endpoint by joining VcHost with a path, so changing
  * VcHost moves all of them at once. Paths containing {0}, {1} or {2} are string.Format templates.
  * The Parameter and Param constants are the field names for the endpoint declared just above them.
  * Existing summary comments give the HTTP verb where one is stated.
@@ -29,13 +29,16 @@ namespace Com.BribeRa.VideoChat.Constants
     private const int SocketServerPortProd = 443;
 
     /// <summary>
-    /// Because this is a const, its value is fixed when the code is compiled.
+    /// The setting VC_SERVICES (for example http://127.0.0.1:5080) points the service host and the
+    /// socket server at another backend; without it the production values stand.
     /// </summary>
-    public const string VcHost = VcProd;
+    private static readonly string Services = System.Environment.GetEnvironmentVariable("VC_SERVICES");
 
-    public const string SocketServer = SocketServerProd;
+    public static readonly string VcHost = Services ?? VcProd;
 
-    public const int SocketServerPort = SocketServerPortProd;
+    public static readonly string SocketServer = Services == null ? SocketServerProd : Services.Replace("http", "ws");
+
+    public static readonly int SocketServerPort = Services == null ? SocketServerPortProd : new System.Uri(Services).Port;
 
     /// <summary>
     /// URL Used to open a video chat from an email
@@ -45,7 +48,7 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostSignUp = VcHost + "/users";
+    public static readonly string PostSignUp = VcHost + "/users";
 
     /// <summary>
     /// Body field names for PostSignUp.
@@ -61,7 +64,7 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostSession = VcHost + "/session";
+    public static readonly string PostSession = VcHost + "/session";
 
     /// <summary>
     /// Field names for PostSession.
@@ -75,12 +78,12 @@ namespace Com.BribeRa.VideoChat.Constants
 		/// <summary>
 		/// GET
 		/// </summary>
-		public const string GetUser = VcHost + "/user";
+		public static readonly string GetUser = VcHost + "/user";
 
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostRoom = VcHost + "/calls";
+    public static readonly string PostRoom = VcHost + "/calls";
 
     /// <summary>
     /// Field names for PostRoom. In PostOpenTokToken, GetRoom and PostJoinRoom, {0} fills the call
@@ -97,23 +100,23 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostOpenTokToken = VcHost + "/calls/{0}/opentok/token";
+    public static readonly string PostOpenTokToken = VcHost + "/calls/{0}/opentok/token";
 
     /// <summary>
     /// GET
     /// </summary>
-    public const string GetRoom = VcHost + "/calls/{0}?include[]=callMembers";
+    public static readonly string GetRoom = VcHost + "/calls/{0}?include[]=callMembers";
 
     /// <summary>
     /// {0} is the same call path segment; GetRoom above already asks for callMembers through its
     /// include[] query.
     /// </summary>
-    public const string GetRoomMembers = VcHost + "/calls/{0}/members";
+    public static readonly string GetRoomMembers = VcHost + "/calls/{0}/members";
 
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostJoinRoom = VcHost + "/calls/{0}/join";
+    public static readonly string PostJoinRoom = VcHost + "/calls/{0}/join";
 
     /// <summary>
     /// Body field names for PostJoinRoom.
@@ -125,7 +128,7 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// GET
     /// </summary>
-    public const string GetUsers = VcHost + "/users?limit={0}&offset={1}&query={2}";
+    public static readonly string GetUsers = VcHost + "/users?limit={0}&offset={1}&query={2}";
 
     /// <summary>
     /// GetUsers takes limit, offset and search text as {0}, {1} and {2}; for example, formatting it
@@ -136,7 +139,7 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// PUT
     /// </summary>
-    public const string PutUser = VcHost + "/user";
+    public static readonly string PutUser = VcHost + "/user";
 
     /// <summary>
     /// Body field names for PutUser, one per editable profile field.
@@ -162,7 +165,7 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// PUT
     /// </summary>
-    public const string PutUserPassword = VcHost + "/user/password";
+    public static readonly string PutUserPassword = VcHost + "/user/password";
 
     /// <summary>
     /// PutUserPassword sends oldPassword and newPassword; PutUserPasswordParameter is a separate
@@ -174,22 +177,22 @@ namespace Com.BribeRa.VideoChat.Constants
 
     public const string PutUserPasswordParameter = "password";
 
-    public const string PutUserProfileImage = VcHost + "/user/profile-image";
+    public static readonly string PutUserProfileImage = VcHost + "/user/profile-image";
 
     /// <summary>
     /// GET
     /// </summary>
-    public const string GetUserFriends = VcHost + "/user/friends";
+    public static readonly string GetUserFriends = VcHost + "/user/friends";
 
     /// <summary>
     /// PUT
     /// </summary>
-    public const string PutUserFriends = VcHost + "/user/friends/{0}";
+    public static readonly string PutUserFriends = VcHost + "/user/friends/{0}";
 
     /// <summary>
     /// DELETE
     /// </summary>
-    public const string DeleteUserFriends = VcHost + "/user/friends/{0}";
+    public static readonly string DeleteUserFriends = VcHost + "/user/friends/{0}";
 
     /// <summary>
     /// PutUserFriends and DeleteUserFriends share one path template and differ only in HTTP method;
@@ -200,9 +203,9 @@ namespace Com.BribeRa.VideoChat.Constants
     /// <summary>
     /// Asks the server to embed the requestor and requestee in each friend request it returns.
     /// </summary>
-    public const string GetUserFriendRequests = VcHost + "/user/friends/requests?include[]=requestor&include[]=requestee";
+    public static readonly string GetUserFriendRequests = VcHost + "/user/friends/requests?include[]=requestor&include[]=requestee";
 
-    public const string PostUserFriendRequests = VcHost + "/user/friends/requests";
+    public static readonly string PostUserFriendRequests = VcHost + "/user/friends/requests";
 
     /// <summary>
     /// Body field for PostUserFriendRequests. PutUserFriendRequest and DeleteUserFriendRequest
@@ -210,40 +213,40 @@ namespace Com.BribeRa.VideoChat.Constants
     /// </summary>
     public const string PostUserFriendRequesteeIdParameter = "requesteeId";
 
-    public const string PutUserFriendRequest = VcHost + "/user/friends/requests/{0}";
+    public static readonly string PutUserFriendRequest = VcHost + "/user/friends/requests/{0}";
 
-    public const string DeleteUserFriendRequest = VcHost + "/user/friends/requests/{0}";
+    public static readonly string DeleteUserFriendRequest = VcHost + "/user/friends/requests/{0}";
 
     /// <summary>
     /// GetChatRoom and DeleteChatRoom share one path, as do the two member endpoints, so only the
     /// HTTP method tells them apart; member lists go under "members".
     /// </summary>
-    public const string GetChatRoom = VcHost + "/chat-rooms/{0}";
+    public static readonly string GetChatRoom = VcHost + "/chat-rooms/{0}";
 
     /// <summary>
     /// GET
     /// </summary>
-    public const string GetChatRooms = VcHost + "/user/chat-rooms";
+    public static readonly string GetChatRooms = VcHost + "/user/chat-rooms";
 
-    public const string DeleteChatRoom = VcHost + "/chat-rooms/{0}";
+    public static readonly string DeleteChatRoom = VcHost + "/chat-rooms/{0}";
 
-    public const string PostChatRoomMembers = VcHost + "/chat-rooms/{0}/members";
+    public static readonly string PostChatRoomMembers = VcHost + "/chat-rooms/{0}/members";
 
-    public const string DeleteChatRoomMembers = VcHost + "/chat-rooms/{0}/members";
+    public static readonly string DeleteChatRoomMembers = VcHost + "/chat-rooms/{0}/members";
 
     public const string ChatRoomMembersParam = "members";
 
     /// <summary>
     /// Archive and unarchive are separate paths on the same room segment {0}.
     /// </summary>
-    public const string PutChatRoomArchive = VcHost + "/chat-rooms/{0}/archive";
+    public static readonly string PutChatRoomArchive = VcHost + "/chat-rooms/{0}/archive";
 
-    public const string PutChatRoomUnarchive = VcHost + "/chat-rooms/{0}/unarchive";
+    public static readonly string PutChatRoomUnarchive = VcHost + "/chat-rooms/{0}/unarchive";
 
     /// <summary>
     /// PostChatRoom takes name, type and members as body fields.
     /// </summary>
-    public const string PostChatRoom = VcHost + "/chat-rooms";
+    public static readonly string PostChatRoom = VcHost + "/chat-rooms";
 
     public const string PostChatRoomNameParameter = "name";
 
@@ -255,14 +258,14 @@ namespace Com.BribeRa.VideoChat.Constants
     /// The limit of 100 is fixed inside the template rather than passed as a format argument; {0}
     /// fills the room segment.
     /// </summary>
-    public const string GetChatRoomAttachments = VcHost + "/chat-rooms/{0}/attachments?limit=100";
+    public static readonly string GetChatRoomAttachments = VcHost + "/chat-rooms/{0}/attachments?limit=100";
 
-    public const string PostChatRoomAttachments = VcHost + "/chat-rooms/{0}/attachments";
+    public static readonly string PostChatRoomAttachments = VcHost + "/chat-rooms/{0}/attachments";
 
     /// <summary>
     /// POST
     /// </summary>
-    public const string PostRegisterDevice = VcHost + "/user/devices/{0}";
+    public static readonly string PostRegisterDevice = VcHost + "/user/devices/{0}";
 
     /// <summary>
     /// apsId is the body field for device registration; DeleteRegisterDevice uses the same path,
@@ -270,12 +273,12 @@ namespace Com.BribeRa.VideoChat.Constants
     /// </summary>
     public const string PostRegisterDeviceApsId = "apsId";
 
-    public const string DeleteRegisterDevice = VcHost + "/user/devices/{0}";
+    public static readonly string DeleteRegisterDevice = VcHost + "/user/devices/{0}";
 
     /// <summary>
     /// Account recovery takes the username field.
     /// </summary>
-    public const string PostResetPassword = VcHost + "/account/recover";
+    public static readonly string PostResetPassword = VcHost + "/account/recover";
 
     public const string PostResetPasswordUsernameParam = "username";
 
@@ -283,21 +286,21 @@ namespace Com.BribeRa.VideoChat.Constants
     /// GetCallHistory and DeleteAllCallHistory share one path; DeleteCallHistory adds one entry's
     /// segment as {0}.
     /// </summary>
-    public const string GetCallHistory = VcHost + "/user/call-history";
+    public static readonly string GetCallHistory = VcHost + "/user/call-history";
 
-    public const string DeleteAllCallHistory = VcHost + "/user/call-history";
+    public static readonly string DeleteAllCallHistory = VcHost + "/user/call-history";
 
-    public const string DeleteCallHistory = VcHost + "/user/call-history/{0}";
+    public static readonly string DeleteCallHistory = VcHost + "/user/call-history/{0}";
 
     /// <summary>
     /// Linking and unlinking share one path; linking sends the accountNumber and password fields.
     /// </summary>
-    public const string PostLinkAccount = VcHost + "/integrations/bribera";
+    public static readonly string PostLinkAccount = VcHost + "/integrations/bribera";
 
     /// <summary>
     /// DELETE
     /// </summary>
-    public const string DeleteLinkAccount = VcHost + "/integrations/bribera";
+    public static readonly string DeleteLinkAccount = VcHost + "/integrations/bribera";
 
     public const string PostLinkAccountMemberId = "accountNumber";
 
@@ -307,13 +310,13 @@ namespace Com.BribeRa.VideoChat.Constants
     /// liveswitch
     /// POST Register the logged in user.
     /// </summary>
-    public const string PostLiveSwitchRegisterToken = VcHost + "/meetings/{0}/liveswitch/token/register";
+    public static readonly string PostLiveSwitchRegisterToken = VcHost + "/meetings/{0}/liveswitch/token/register";
 
     /// <summary>
     /// liveswitch
     /// POST requests a token by the system. 
     /// Join the logged in user and a meetingId.
     /// </summary>
-    public const string PostLiveSwitchJoinToken = VcHost + "/meetings/{0}/liveswitch/token/join";
+    public static readonly string PostLiveSwitchJoinToken = VcHost + "/meetings/{0}/liveswitch/token/join";
   }
 }

@@ -3,6 +3,7 @@ using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.SocketServer.Events;
+using Com.BribeRa.VideoChat.Constants;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -73,7 +74,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             try
             {
-                ListResponse<FriendRequest> result = await GetList<FriendRequest>("https://api.chatservice.example/user/friends/requests?include[]=requestor&include[]=requestee", "LoadFriendRequests");
+                ListResponse<FriendRequest> result = await GetList<FriendRequest>(WebServices.GetUserFriendRequests, "LoadFriendRequests");
                 if (!result.IsError)
                 {
                     SentFriendRequests = result.Items.ToList().FindAll(x => x.RequestorId == Settings.UserId);
@@ -105,7 +106,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
                 Offset = 0;
                 LimitReached = false;
-                string url = $"https://api.chatservice.example/users?limit={Limit}&offset={Offset}&query={CurrentFilter}";
+                string url = string.Format(WebServices.GetUsers, Limit, Offset, CurrentFilter);
                 ListResponse<VideoChatUser> result = await GetList<VideoChatUser>(url, "LoadUsers");
                 if (!result.IsError)
                 {
@@ -144,7 +145,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             try
             {
-                string url = $"https://api.chatservice.example/users?limit={Limit}&offset={Offset}&query={CurrentFilter}";
+                string url = string.Format(WebServices.GetUsers, Limit, Offset, CurrentFilter);
                 ListResponse<VideoChatUser> result = await GetList<VideoChatUser>(url, "LoadMoreUsers");
                 if (!result.IsError)
                 {
@@ -178,7 +179,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     new KeyValuePair<string, string>("requesteeId", $"{invitee.Id}")
                 };
-                FriendRequest result = await Post<FriendRequest>("https://api.chatservice.example/user/friends/requests", data, "InviteUser");
+                FriendRequest result = await Post<FriendRequest>(WebServices.PostUserFriendRequests, data, "InviteUser");
                 if (result.IsError)
                 {
                     VideoChatApp.Error(result.Message);
@@ -203,7 +204,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             try
             {
                 bool success = true;
-                WebServiceError response = await Delete<WebServiceError>($"https://api.chatservice.example/user/friends/requests/{requestId}", "DeleteFriendRequest");
+                WebServiceError response = await Delete<WebServiceError>(string.Format(WebServices.DeleteUserFriendRequest, requestId), "DeleteFriendRequest");
                 if (response.IsError)
                 {
                     VideoChatApp.Error(response.Message);

@@ -1,6 +1,7 @@
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.SocketServer.Events;
+using Com.BribeRa.VideoChat.Constants;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -59,7 +60,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             LimitReached = false;
             History.Clear();
 
-            var response = await GetList<CallHistory>(@"https://vc-api.example/user/call-history", "LoadHistory");
+            var response = await GetList<CallHistory>(WebServices.GetCallHistory, "LoadHistory");
             if (response.IsError)
             {
                 VideoChatApp.Error(response.Message);
@@ -89,7 +90,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task DeleteCall(CallHistory history)
         {
             IsLoading = true;
-            var response = await Delete<WebServiceError>($"https://vc-api.example/user/call-history/{history.Id}", "DeleteCall");
+            var response = await Delete<WebServiceError>(string.Format(WebServices.DeleteCallHistory, history.Id), "DeleteCall");
             if (response.IsError)
             {
                 VideoChatApp.Error(response.Message);
@@ -105,7 +106,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             IsLoading = true;
 
-            var response = await Delete<WebServiceError>(@"https://vc-api.example/user/call-history", "DeleteAllCalls");
+            var response = await Delete<WebServiceError>(WebServices.DeleteAllCallHistory, "DeleteAllCalls");
             if (response.IsError)
             {
                 VideoChatApp.Error(response.Message);
@@ -142,7 +143,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 new System.Collections.Generic.KeyValuePair<string, string>("type", history.CallType)
             };
 
-            var response = await Post<VideoChatRoom>(@"https://vc-api.example/calls", parameters, "CreateDirectVideoChat");
+            var response = await Post<VideoChatRoom>(WebServices.PostRoom, parameters, "CreateDirectVideoChat");
             if (response.IsError)
             {
                 VideoChatApp.Error(response.Message);

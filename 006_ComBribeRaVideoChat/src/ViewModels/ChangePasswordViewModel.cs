@@ -1,4 +1,5 @@
 using Com.BribeRa.VideoChat.Models.Core;
+using Com.BribeRa.VideoChat.Constants;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -46,7 +47,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 new System.Collections.Generic.KeyValuePair<string, string>("oldPassword", CurrentPassword),
                 new System.Collections.Generic.KeyValuePair<string, string>("newPassword", NewPassword)
             };
-            var response = await Put<WebServiceError>(@"https://vc-api.example/user/password", parameters, "ChangePassword");
+            var response = await Put<WebServiceError>(WebServices.PutUserPassword, parameters, "ChangePassword");
             if (response.IsError)
             {
                 VideoChatApp.Error(response.Message);

@@ -1,6 +1,7 @@
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.SocketServer.Events;
+using Com.BribeRa.VideoChat.Constants;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -101,7 +102,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             paramList.Add(new KeyValuePair<string, string>("type", ChatRoom.Participants.Count == 1 ? "DM" : "G"));
             paramList.Add(new KeyValuePair<string, string>("members", JsonConvert.SerializeObject(chatMembers.Select(x => x.Id).ToList())));
             
-            ChatRoom chatRoom = await Post<ChatRoom>("https://vc-services.chat-cloud.example/chat-rooms", paramList.ToArray(), onlyOnceId: "createChatRoom");
+            ChatRoom chatRoom = await Post<ChatRoom>(WebServices.PostChatRoom, paramList.ToArray(), onlyOnceId: "createChatRoom");
             if (!chatRoom.IsError)
             {
                 ChatRoom.Id = chatRoom.Id;

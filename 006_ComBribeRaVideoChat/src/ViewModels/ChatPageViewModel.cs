@@ -5,6 +5,7 @@ using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.SocketServer.Events;
 using Com.BribeRa.VideoChat.Theme;
+using Com.BribeRa.VideoChat.Constants;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -124,7 +125,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 using (var fileStream = System.IO.File.Open(filePath, System.IO.FileMode.Open))
                 {
                     var response = await PostFile<Models.MessageAttachment>(
-                        $"https://vc-services.chat-cloud.example/chat-rooms/{ChatRoom.Id}/attachments", filePath, fileStream,
+                        string.Format(WebServices.PostChatRoomAttachments, ChatRoom.Id), filePath, fileStream,
                         "image/png");
                     if (!response.IsError)
                         responses.Add(response);
@@ -155,7 +156,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             Database.ArchiveChatRoom(ChatRoom.Id, true);
 
             var request = await Put<WebServiceError>(
-                $"https://vc-services.chat-cloud.example/chat-rooms/{ChatRoom.Id}/archive",
+                string.Format(WebServices.PutChatRoomArchive, ChatRoom.Id),
                 new KeyValuePair<string, string>[0]);
         }
 
@@ -218,7 +219,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
             var request = await Post<
                 Models.ChatRoom>(
-                "https://vc-services.chat-cloud.example/chat-rooms",
+                WebServices.PostChatRoom,
                 fields.ToArray());
 
             if (!request.IsError)
@@ -262,7 +263,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 };
                 var request =
                     await Post<Models.VideoChatRoom>(
-                        "https://vc-services.chat-cloud.example/calls", fields);
+                        WebServices.PostRoom, fields);
 
                 if (request.IsError)
                 {

@@ -9,6 +9,7 @@ using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.SocketServer;
 using Com.BribeRa.VideoChat.SocketServer.Events;
 using Com.BribeRa.VideoChat.Resources;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -57,7 +58,7 @@ public class FriendInfoPageViewModel : VideoChatWebServiceViewModel
             new KeyValuePair<string, string>("isFavorite", favorite.ToString())
         };
 
-        var error = await Put<WebServiceError>(string.Format("https://vc-services.example/user/friends/{0}", Friend.FriendId), properties);
+        var error = await Put<WebServiceError>(string.Format(WebServices.PutUserFriends, Friend.FriendId), properties);
 
         if (error.IsError)
         {
@@ -74,7 +75,7 @@ public class FriendInfoPageViewModel : VideoChatWebServiceViewModel
     public async Task<bool> RemoveFriend()
     {
         var successfull = true;
-        var error = await Delete<WebServiceError>(string.Format("https://vc-services.example/user/friends/{0}", Friend.FriendId));
+        var error = await Delete<WebServiceError>(string.Format(WebServices.DeleteUserFriends, Friend.FriendId));
 
         if (error.IsError)
         {
@@ -101,7 +102,7 @@ public class FriendInfoPageViewModel : VideoChatWebServiceViewModel
             new KeyValuePair<string, string>("type", audioOnly ? "AO" :"N")
         };
 
-        var room = await Post<VideoChatRoom>("https://vc-services.example/calls", properties);
+        var room = await Post<VideoChatRoom>(WebServices.PostRoom, properties);
 
         if (room.IsError)
         {

@@ -9,6 +9,7 @@ using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.SocketServer.Events;
+using Com.BribeRa.VideoChat.Constants;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 
@@ -87,7 +88,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             var isError = false;
             if (!hasFriends || refresh)
             {
-                var response = await GetList<UserFriend>("https://vc-services.example/user/friends", "LoadFriends");
+                var response = await GetList<UserFriend>(WebServices.GetUserFriends, "LoadFriends");
                 isError = response.IsError;
                 if (response.IsError)
                     VideoChatApp.Error(response.Message);
@@ -112,7 +113,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task LoadFriendRequests()
         {
             var response = await GetList<FriendRequest>(
-                "https://vc-services.example/user/friends/requests?include[]=requestor&include[]=requestee", "LoadFriendRequests");
+                WebServices.GetUserFriendRequests, "LoadFriendRequests");
             if (!response.IsError)
                 PendingFriendRequests = response.Items.ToList()
                     .FindAll(x => x.RequesteeId == Settings.UserId);
@@ -125,7 +126,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task<bool> AcceptFriendRequest(int requestId)
         {
             var isSuccess = true;
-            var response = await Put<WebServiceError>($"https://vc-services.example/user/friends/requests/{requestId}", new KeyValuePair<string, string>[]{}, "AcceptFriendRequest");
+            var response = await Put<WebServiceError>(string.Format(WebServices.PutUserFriendRequest, requestId), new KeyValuePair<string, string>[]{}, "AcceptFriendRequest");
 
             if (response.IsError)
             {
@@ -147,7 +148,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task<bool> DeleteFriendRequest(int requestId)
         {
             var isSuccess = true;
-            var response = await Delete<WebServiceError>($"https://vc-services.example/user/friends/requests/{requestId}", "DeleteFriendRequest");
+            var response = await Delete<WebServiceError>(string.Format(WebServices.PutUserFriendRequest, requestId), "DeleteFriendRequest");
 
             if (response.IsError)
             {
@@ -177,7 +178,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 new KeyValuePair<string, string>( "name", roomName),
                 new KeyValuePair<string, string>( "type", audioOnly ? "AO" : "N" )
             };
-            var apiResponse = await Post<VideoChatRoom>("https://vc-services.example/calls", arguments, "CreateDirectVideoChat");
+            var apiResponse = await Post<VideoChatRoom>(WebServices.PostRoom, arguments, "CreateDirectVideoChat");
 
             if (apiResponse.IsError)
                 VideoChatApp.Error(apiResponse.Message);
@@ -215,7 +216,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     new KeyValuePair<string, string>( "type", AudioOnly ? "AO" : "N" )
                 };
             
-            var response = await Post<VideoChatRoom>("https://vc-services.example/calls", arguments, "CreateVideoChatRoom");
+            var response = await Post<VideoChatRoom>(WebServices.PostRoom, arguments, "CreateVideoChatRoom");
 
             if (response.IsError)
             {
@@ -246,14 +247,14 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     new KeyValuePair<string, string>( "name", RoomName ),
                     new KeyValuePair<string, string>( "password", RoomPassword )
                 };
-                response = await Post<VideoChatRoom>($"https://vc-services.example/calls/{RoomName}/join", arguments, "JoinVideoChatRoom");
+                response = await Post<VideoChatRoom>(string.Format(WebServices.PostJoinRoom, RoomName), arguments, "JoinVideoChatRoom");
             }
             else
             {
                 var arguments = new KeyValuePair<string, string>[] {
                     new KeyValuePair<string, string>( "name", RoomName )
                 };
-                response = await Post<VideoChatRoom>($"https://vc-services.example/calls/{RoomName}/join", arguments, "JoinVideoChatRoom");
+                response = await Post<VideoChatRoom>(string.Format(WebServices.PostJoinRoom, RoomName), arguments, "JoinVideoChatRoom");
             }
 
             if (response == null || response.IsError)

@@ -11,6 +11,7 @@ using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.Util;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -101,7 +102,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
             Database.TruncateTables();
 
-            var session = await Post<VideoChatSession>("https://vc-services.example/session", pairs, nameof(Login));
+            var session = await Post<VideoChatSession>(WebServices.PostSession, pairs, nameof(Login));
             if (session.IsError)
             {
                 AnalyticsHelper.Track("AuthTokenError", new Dictionary<string, string> { { "Message", session.Message } });
@@ -152,7 +153,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     body.Add(new KeyValuePair<string, string>("apsId", apnsToken));
                 }
 
-                Post<WebServiceError>($"https://vc-services.example/user/devices/{fmToken}", body.ToArray(), "RegisterFmDevice");
+                Post<WebServiceError>(string.Format(WebServices.PostRegisterDevice, fmToken), body.ToArray(), "RegisterFmDevice");
             }
         }
     }

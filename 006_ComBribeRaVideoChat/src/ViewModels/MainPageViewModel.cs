@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Com.BribeRa.VideoChat.Analytics;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Resources;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -26,7 +27,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             IsLoading = true;
 
-            var url = $"https://vc-services.example/calls/{VideoChatHash}?include[]=callMembers";
+            var url = string.Format(WebServices.GetRoom, VideoChatHash);
             var room = await Get<VideoChatRoom>(url, nameof(FindRoomFromUrl));
 
             if (room == null || room.IsError)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Com.BribeRa.VideoChat.Models;
+using Com.BribeRa.VideoChat.Constants;
 
 
 namespace Com.BribeRa.VideoChat.ViewModels
@@ -28,7 +29,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 new KeyValuePair<string, string>("email", Email)
             };
 
-            var user = await Post<VideoChatUser>("https://vc-services.example/users", pairs, nameof(SignUpNewUser));
+            var user = await Post<VideoChatUser>(WebServices.PostSignUp, pairs, nameof(SignUpNewUser));
 
             if (user.IsError)
             {

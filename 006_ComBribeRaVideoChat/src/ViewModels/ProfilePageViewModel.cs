@@ -6,6 +6,7 @@ using Com.BribeRa.VideoChat.Analytics;
 using Com.BribeRa.VideoChat.Helpers;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Util;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -136,7 +137,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 LinkedIn = LinkedIn
             };
 
-            var user = await PutJson<VideoChatUser>("https://vc-services.example/user", request, nameof(UpdateProfile));
+            var user = await PutJson<VideoChatUser>(WebServices.PutUser, request, nameof(UpdateProfile));
             if (user.IsError)
             {
                 VideoChatApp.Error(user.Message);
@@ -160,7 +161,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
             using (var fileStream = File.Open(path, FileMode.Open))
             {
-                var user = await PutFile<VideoChatUser>("https://vc-services.example/user/profile-image", filename, fileStream, "image/jpeg", null, nameof(UploadFile));
+                var user = await PutFile<VideoChatUser>(WebServices.PutUserProfileImage, filename, fileStream, "image/jpeg", null, nameof(UploadFile));
 
                 if (!user.IsError)
                 {

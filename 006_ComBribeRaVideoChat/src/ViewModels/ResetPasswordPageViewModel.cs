@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.Resources;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -23,7 +24,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 new KeyValuePair<string, string>("username", Email)
             };
 
-            var error = await Post<WebServiceError>("https://vc-services.example/account/recover", pairs, nameof(SendPassword));
+            var error = await Post<WebServiceError>(WebServices.PostResetPassword, pairs, nameof(SendPassword));
 
             if (error.IsError)
             {

@@ -6,6 +6,7 @@ using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.Helpers;
 using Com.BribeRa.VideoChat.SocketServer.Core;
 using Com.BribeRa.VideoChat.Analytics;
+using Com.BribeRa.VideoChat.Constants;
 
 namespace Com.BribeRa.VideoChat.ViewModels
 {
@@ -28,7 +29,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task<VideoChatRoom> FindRoomFromId(string roomId)
         {
             IsLoading = true;
-            var getRoom = await Get<VideoChatRoom>($"https://vc-services.example/calls/{roomId}?include[]=callMembers", "FindRoomFromId");
+            var getRoom = await Get<VideoChatRoom>(string.Format(WebServices.GetRoom, roomId), "FindRoomFromId");
             if (getRoom == null || getRoom.IsError)
             {
                 if (getRoom != null && getRoom.Code == 403)
@@ -53,7 +54,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             if (VcUser != null)
             {
                 AnalyticsHelper.JustLog("RegisterFcm", null);
-                Post<WebServiceError>($"https://vc-services.example/user/devices/{token}", new System.Collections.Generic.KeyValuePair<string, string>[] { }, "UpdateFmToken");
+                Post<WebServiceError>(string.Format(WebServices.PostRegisterDevice, token), new System.Collections.Generic.KeyValuePair<string, string>[] { }, "UpdateFmToken");
             }
         }
 
@@ -64,7 +65,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             {
                 AnalyticsHelper.JustLog("RegisterApns", null);
                 var keyValues = new System.Collections.Generic.KeyValuePair<string, string>[] { new System.Collections.Generic.KeyValuePair<string, string>("apsId", apns)};
-                Post<WebServiceError>($"https://vc-services.example/user/devices/{Settings.FmDeviceToken}", keyValues, "UpdateApnsToken");
+                Post<WebServiceError>(string.Format(WebServices.PostRegisterDevice, Settings.FmDeviceToken), keyValues, "UpdateApnsToken");
             }
         }
 
@@ -72,13 +73,13 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             if (Settings.FmDeviceToken != null)
             {
-                Delete<WebServiceError>($"https://vc-services.example/user/devices/{Settings.FmDeviceToken}", "DeleteFmToken");
+                Delete<WebServiceError>(string.Format(WebServices.DeleteRegisterDevice, Settings.FmDeviceToken), "DeleteFmToken");
             }
         }
         
         public async Task RefreshCurrentUser()
         {
-            var response = await Get<VideoChatUser>($"https://vc-services.example/user", "RefreshCurrentUser");
+            var response = await Get<VideoChatUser>(WebServices.GetUser, "RefreshCurrentUser");
             if (!response.IsError)
             {
                 VideoChatApp.VcUser = response;

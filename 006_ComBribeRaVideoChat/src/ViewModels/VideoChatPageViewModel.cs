@@ -9,6 +9,7 @@ using Com.BribeRa.VideoChat.Resources;
 using Com.BribeRa.VideoChat.Services;
 using Com.BribeRa.VideoChat.SocketServer.Core;
 using Com.BribeRa.VideoChat.SocketServer.Events;
+using Com.BribeRa.VideoChat.Constants;
 using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -52,7 +53,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
         public async Task<bool> GetOpenTokToken()
         {
-            var openTokTokenCreate = await Post<OpenTokToken>($"https://vc-services.example/calls/{Room.Id}/opentok/token", new System.Collections.Generic.KeyValuePair<string, string>[] { }, "GetOpenTokToken");
+            var openTokTokenCreate = await Post<OpenTokToken>(string.Format(WebServices.PostOpenTokToken, Room.Id), new System.Collections.Generic.KeyValuePair<string, string>[] { }, "GetOpenTokToken");
             if (openTokTokenCreate.IsError)
             {
                 VideoChatApp.Error(AppResources.OpenTokTokenError);
@@ -75,7 +76,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                                                                                             new System.Collections.Generic.KeyValuePair<string, string>("deviceId", deviceId),
                                                                                             new System.Collections.Generic.KeyValuePair<string, string>("clientId", clientId)
             };
-            var openTokTokenCreate = await Post<OpenTokToken>($"https://vc-services.example/meetings/{meetingHash}/liveswitch/token/register", keyValues, "GetLiveSwitchRegisterToken");
+            var openTokTokenCreate = await Post<OpenTokToken>(string.Format(WebServices.PostLiveSwitchRegisterToken, meetingHash), keyValues, "GetLiveSwitchRegisterToken");
             return openTokTokenCreate;
         }
 
@@ -128,7 +129,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         {
             if (!leavingCall)
             {
-                var callMembers = await GetList<VideoChatMember>($"https://vc-services.example/calls/{Room.Id}/members", "RefreshRoomMembers");
+                var callMembers = await GetList<VideoChatMember>(string.Format(WebServices.GetRoomMembers, Room.Id), "RefreshRoomMembers");
                 if (callMembers!=null && !callMembers.IsError)
                 {
                     Room.Members = new List<VideoChatMember>(callMembers.Items);

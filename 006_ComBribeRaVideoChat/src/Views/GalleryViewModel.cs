@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Models.Core;
 using Com.BribeRa.VideoChat.ViewModels;
+using Com.BribeRa.VideoChat.Constants;
 
 
 namespace Com.BribeRa.VideoChat.Views
@@ -47,7 +48,7 @@ namespace Com.BribeRa.VideoChat.Views
         {
             IsLoading = true;
 
-            var response = await GetList<MessageAttachment> ($"https://vc-services.example/chat-rooms/{ChatRoomId}/attachments?limit=100",
+            var response = await GetList<MessageAttachment> (string.Format(WebServices.GetChatRoomAttachments, ChatRoomId),
                               nameof (LoadAttachments));
             if (response.IsError) {
                 VideoChatApp.Error (response.Message);

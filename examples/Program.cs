@@ -26,6 +26,9 @@ namespace Examples
                 case "liveswitch":
                     LiveSwitchExample.Run();
                     return 0;
+                case "notifications":
+                    NotificationsExample.Run();
+                    return 0;
                 default:
                     Console.WriteLine("usage: dotnet run --project examples -- <part>");
                     return 1;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,6 +23,7 @@ namespace Xamarin.Forms.TextScreen
         private static string printed;
         private static Page laidOut;
         private static Timer watcher;
+        private static readonly ConditionalWeakTable<Cell, ListView> appeared = new ConditionalWeakTable<Cell, ListView>();
 
         public static double Width { get; private set; } = 360;
         public static double Height { get; private set; } = 640;
@@ -176,6 +178,11 @@ namespace Xamarin.Forms.TextScreen
         private static string Refresh(bool print)
         {
             var chain = Chain();
+            // A page shows its alerts and action sheets once the platform has it, as a renderer marks it.
+            foreach (var page in chain.Append(App?.MainPage).Where(p => p != null && !p.IsPlatformEnabled))
+            {
+                page.IsPlatformEnabled = true;
+            }
             foreach (var page in shown.Where(p => !chain.Contains(p)).Reverse())
             {
                 page.SendDisappearing();
@@ -408,6 +415,7 @@ namespace Xamarin.Forms.TextScreen
                         var index = i;
                         var cell = group[i];
                         WalkCell(cell, items, "- ", () => list.NotifyRowTapped(groupIndex, index, cell));
+                        Appear(list, cell);
                     }
                 }
             }
@@ -418,11 +426,21 @@ namespace Xamarin.Forms.TextScreen
                     var index = i;
                     var cell = rows[i];
                     WalkCell(cell, items, "- ", () => list.NotifyRowTapped(index, cell));
+                    Appear(list, cell);
                 }
             }
             if (list.Footer is View footer)
             {
                 Walk(footer, items, null);
+            }
+        }
+
+        /// <summary>A row on screen for the first time tells its list, as scrolling it into view does (paging lists load more then).</summary>
+        private static void Appear(ListView list, Cell cell)
+        {
+            if (appeared.TryAdd(cell, list))
+            {
+                list.SendCellAppearing(cell);
             }
         }
 

@@ -79,6 +79,7 @@ namespace Com.BribeRa.VideoChat
             ConfirmPassword.TextChanged += (sender, e) =>
             {
                 var isPasswordMatching = Equals(Password.Text?.Trim(), ConfirmPassword.Text?.Trim());
+                ConfirmPasswordError.Text = isPasswordMatching ? null : confirmPasswordErrorText;
 
                 validate();
             };

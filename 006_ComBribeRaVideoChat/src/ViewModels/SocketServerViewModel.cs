@@ -80,7 +80,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task RefreshCurrentUser()
         {
             var response = await Get<VideoChatUser>(WebServices.GetUser, "RefreshCurrentUser");
-            if (!response.IsError)
+            if (!response.IsError && !response.Timeout)
             {
                 VideoChatApp.VcUser = response;
                 Settings.User = response;

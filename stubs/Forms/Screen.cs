@@ -203,8 +203,6 @@ namespace Xamarin.Forms.TextScreen
             }
             foreach (var page in appearing)
             {
-                // The platform shows the page now: alerts it asked for before wait for this.
-                page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
             dialogs.RemoveAll(d => !d.IsOpen());

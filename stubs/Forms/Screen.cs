@@ -19,6 +19,8 @@ namespace Xamarin.Forms.TextScreen
         private static readonly List<Dialog> toasts = new List<Dialog>();
         private static readonly StringBuilder transcript = new StringBuilder();
         private static List<Page> shown = new List<Page>();
+        private static HashSet<Cell> cellsShown = new HashSet<Cell>();
+        private static HashSet<Cell> cellsShowing = new HashSet<Cell>();
         private static string printed;
         private static Page laidOut;
         private static Timer watcher;
@@ -196,6 +198,8 @@ namespace Xamarin.Forms.TextScreen
             }
             foreach (var page in appearing)
             {
+                // The platform shows the page from now on: an alert it asked for before shows now.
+                page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
             dialogs.RemoveAll(d => !d.IsOpen());
@@ -232,7 +236,15 @@ namespace Xamarin.Forms.TextScreen
                 return "(no page)";
             }
             var front = chain[chain.Count - 1];
-            text.AppendLine("== " + (front.Title ?? "") + " ==");
+            (cellsShown, cellsShowing) = (cellsShowing, new HashSet<Cell>());
+            var title = front.Title;
+            if (string.IsNullOrEmpty(title) && NavigationPage.GetTitleView(front) is View titleView)
+            {
+                var parts = new List<Item>();
+                Walk(titleView, parts, null);
+                title = string.Join(" ", parts.Select(p => p.Line));
+            }
+            text.AppendLine("== " + title + " ==");
             foreach (var tabbed in chain.OfType<TabbedPage>())
             {
                 var tabs = tabbed.Children.Select(child =>
@@ -456,6 +468,11 @@ namespace Xamarin.Forms.TextScreen
             if (!cell.IsEnabled && tap != null)
             {
                 tap = null;
+            }
+            // A row that comes on screen appears, as the platform's list makes its view.
+            if (cellsShowing.Add(cell) && !cellsShown.Contains(cell))
+            {
+                cell.SendAppearing();
             }
             var row = new Item(null, new string[0]) { Tap = tap };
             if (cell.ContextActions.Count > 0)

@@ -90,7 +90,7 @@ namespace Xamarin.Forms.TextScreen
                 }
             }
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore();
 
             public void OpenUriAction(Uri uri) => Screen.Print("open " + uri);
 
@@ -113,6 +113,30 @@ namespace Xamarin.Forms.TextScreen
             {
                 var text = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as InputView)?.GetValue(Entry.TextProperty) as string;
                 return new SizeRequest(text == null ? new Size(40, 40) : new Size(Math.Min(8 * text.Length, widthConstraint), 20));
+            }
+        }
+
+        /// <summary>The app's own file store (image sources cache there): a folder of this machine's temp folder.</summary>
+        private class FolderStore : IIsolatedStorageFile
+        {
+            private static readonly string root = Path.Combine(Path.GetTempPath(), "Xamarin.Forms.TextScreen");
+
+            private static string Full(string path) => Path.Combine(root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
             }
         }
     }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,7 +24,6 @@ namespace Xamarin.Forms.TextScreen
         private static string printed;
         private static Page laidOut;
         private static Timer watcher;
-        private static readonly ConditionalWeakTable<Cell, ListView> appeared = new ConditionalWeakTable<Cell, ListView>();
 
         public static double Width { get; private set; } = 360;
         public static double Height { get; private set; } = 640;
@@ -427,7 +425,6 @@ namespace Xamarin.Forms.TextScreen
                         var index = i;
                         var cell = group[i];
                         WalkCell(cell, items, "- ", () => list.NotifyRowTapped(groupIndex, index, cell));
-                        Appear(list, cell);
                     }
                 }
             }
@@ -438,21 +435,11 @@ namespace Xamarin.Forms.TextScreen
                     var index = i;
                     var cell = rows[i];
                     WalkCell(cell, items, "- ", () => list.NotifyRowTapped(index, cell));
-                    Appear(list, cell);
                 }
             }
             if (list.Footer is View footer)
             {
                 Walk(footer, items, null);
-            }
-        }
-
-        /// <summary>A row on screen for the first time tells its list, as scrolling it into view does (paging lists load more then).</summary>
-        private static void Appear(ListView list, Cell cell)
-        {
-            if (appeared.TryAdd(cell, list))
-            {
-                list.SendCellAppearing(cell);
             }
         }
 

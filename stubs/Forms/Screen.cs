@@ -176,6 +176,11 @@ namespace Xamarin.Forms.TextScreen
         private static string Refresh(bool print)
         {
             var chain = Chain();
+            // A page shows its alerts and action sheets once the platform has it, as a renderer marks it.
+            foreach (var page in chain.Append(App?.MainPage).Where(p => p != null && !p.IsPlatformEnabled))
+            {
+                page.IsPlatformEnabled = true;
+            }
             foreach (var page in shown.Where(p => !chain.Contains(p)).Reverse())
             {
                 page.SendDisappearing();
@@ -351,6 +356,11 @@ namespace Xamarin.Forms.TextScreen
                     if (tap != null)
                     {
                         item = new Item("[" + FileName(image.Source) + "]", Names(image, FileName(image.Source))) { Tap = tap };
+                    }
+                    else if (row != null && image.Source is FileImageSource icon && !string.IsNullOrEmpty(icon.File))
+                    {
+                        // An icon in a list row tells of the row (a missed call, say): its file name is shown.
+                        item = new Item(icon.File, Names(image, icon.File));
                     }
                     break;
                 case ListView list:

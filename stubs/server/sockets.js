@@ -250,8 +250,9 @@ const handlers = {
     const out = { type, userId, requesterId: me };
     if (userId === me) {
       const member = call.members.find((m) => m.userId === me);
+      // The others' apps take any toggle of another's as meant for them: a self toggle goes to no one.
       if (member) member[flag] = !member[flag];
-      return publish(channel, eventName, channel, out);
+      return null;
     }
     const ownerRefusal = ownerOnly(access);
     if (ownerRefusal) return ownerRefusal;

@@ -382,6 +382,7 @@ namespace Com.BribeRa.VideoChat.Pages
         {
             MessagingCenter.Unsubscribe<IOpenTokService, string>(this, "add.stream");
             MessagingCenter.Unsubscribe<IOpenTokService, string>(this, "remove.stream");
+            MessagingCenter.Unsubscribe<VideoChatPageViewModel>(ControlView, "remove.from.video.chat");
             ViewModel.UnscubscribeToCall();
         }
     }

@@ -31,6 +31,7 @@ public class ConferenceControlsViewModel : VideoChatViewModel
             OnPropertyChanged("AudioOnlyCall");
             OnPropertyChanged("AllowVideoPause");
             OnPropertyChanged("AllowSpeakerPhone");
+            OnPropertyChanged("ShowAudioParticipants");
         }
     }
     public bool Muted { get; set; }
@@ -64,6 +65,7 @@ public class ConferenceControlsViewModel : VideoChatViewModel
         {
             allowMuteAll = value;
             OnPropertyChanged("AllowMuteAll");
+            OnPropertyChanged("ShowAudioParticipants");
         }
     }
 

@@ -344,7 +344,8 @@ namespace Com.BribeRa.VideoChat.ViewModels
             break;
             
                 case "user:call:incoming":
-                    ((JObject) args.Response.GetResponse()).ToObject<DirectCallEvent>();
+                    var directCall = ((JObject) args.Response.GetResponse()).ToObject<DirectCallEvent>();
+                    Device.BeginInvokeOnMainThread(() => ((VideoChatApp) Application.Current).VideoInviteReceived(directCall.Payload.Room, directCall.Payload.User));
                     break;
             }
         }

@@ -122,6 +122,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public void UnscubscribeToCall()
         {
             leavingCall = true;
+            VideoChatApp.SocketServerViewModel.RemoveSocketEventHandler(socketServerEventHandler);
             VideoChatApp.UnsubscribeToCall(Room.Id);
         }
 

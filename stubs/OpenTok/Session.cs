@@ -44,6 +44,7 @@ namespace OpenTok
             lock (published)
             {
                 published.Add(streamName);
+                Directory.CreateDirectory(Folder);
                 File.WriteAllText(Path.Combine(Folder, streamName), "");
             }
         }
@@ -67,6 +68,14 @@ namespace OpenTok
                 foreach (var streamName in published.ToList())
                 {
                     Unpublish(streamName);
+                }
+                // The last one out takes the session's folder away.
+                try
+                {
+                    Directory.Delete(Folder);
+                }
+                catch (IOException)
+                {
                 }
             }
         }

@@ -369,6 +369,11 @@ namespace Xamarin.Forms.TextScreen
                     {
                         item = new Item("[" + FileName(image.Source) + "]", Names(image, FileName(image.Source))) { Tap = tap };
                     }
+                    else if (row != null && image.Source is FileImageSource icon && !string.IsNullOrEmpty(icon.File))
+                    {
+                        // An icon in a list row tells of the row (a missed call, say): its file name is shown.
+                        item = new Item(icon.File, Names(image, icon.File));
+                    }
                     break;
                 case ListView list:
                     WalkList(list, items);

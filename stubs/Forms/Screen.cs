@@ -203,8 +203,6 @@ namespace Xamarin.Forms.TextScreen
             }
             foreach (var page in appearing)
             {
-                // The platform shows the page from now on: an alert it asked for before shows now.
-                page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
             dialogs.RemoveAll(d => !d.IsOpen());

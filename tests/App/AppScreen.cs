@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
 using Com.BribeRa.VideoChat;
 using Xamarin.Forms.TextScreen;
+using Xunit;
 
 namespace Tests.App
 {
@@ -25,6 +27,8 @@ namespace Tests.App
                     VideoChatApp.SocketServer.Disconnect();
                     return true;
                 });
+                // Events in flight on the old app's socket end before the next app takes its place.
+                Thread.Sleep(500);
             }
             global::Start.Platform.Init();
             Screen.Start(() => new VideoChatApp(linkHash));
@@ -36,6 +40,9 @@ namespace Tests.App
             Do("type Username " + username);
             Do("type Password " + password);
             Do("tap Log in");
+            Screen.WaitFor("tabs: *Contacts*");
+            // Now and then the socket client's try to connect stalls until its own 20 seconds' timeout, and its next try connects.
+            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), 60));
         }
 
         /// <summary>Runs a typed line and fails when the screen has nothing that answers to it.</summary>

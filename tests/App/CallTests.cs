@@ -1,28 +1,24 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
-using Com.BribeRa.Mobile.SocketServer;
-using Com.BribeRa.Mobile.SocketServer.SocketIo;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms.TextScreen;
 using Xunit;
 
 namespace Tests.App
 {
-    public class CallTests
+    public class CallTests : IDisposable
     {
-        /// <summary>Now and then the socket client's try to connect stalls until its 20 seconds' timeout, and a later try connects.</summary>
-        private const int SocketConnectSeconds = 60;
+        private readonly List<OpenTok.Session> sessions = new List<OpenTok.Session>();
 
         [Fact]
         public void ADirectCallRingsTheCalleeWhoAnswersAndBothAreOnTheCall()
         {
             using var caller = new Peer("cal");
             var callee = LogIn("cee");
-            var call = caller.Ring(callee);
+            var call = Ring(caller, callee);
 
             Screen.WaitFor(caller.Name + " is calling you");
             AppScreen.Do("tap Answer");
@@ -37,7 +33,7 @@ namespace Tests.App
         public void ADeclinedCallStaysUnanswered()
         {
             using var caller = new Peer("cal");
-            caller.Ring(LogIn("cee"));
+            Ring(caller, LogIn("cee"));
 
             Screen.WaitFor("is calling you");
             AppScreen.Do("tap Decline");
@@ -56,7 +52,7 @@ namespace Tests.App
             var tapped = false;
             Assert.True(Backend.Until(() => tapped = tapped || Screen.Do("tap ic_videocam_white_24dp") == ""));
             Screen.WaitFor("Calling");
-            friend.Enter(friend.Receive("user:call:incoming")["payload"]["call"]);
+            Enter(friend, friend.Receive("user:call:incoming")["payload"]["call"]);
 
             Screen.WaitGone("Calling");
         }
@@ -86,7 +82,7 @@ namespace Tests.App
         {
             using var owner = new Peer("own");
             var call = Backend.Call(HttpMethod.Post, "/calls", owner.Token, ("ownerId", owner.Id.ToString()), ("name", AppScreen.NewName("room")), ("type", "N"));
-            owner.Enter(call);
+            Enter(owner, call);
             var name = AppScreen.NewName("gst");
             Backend.SignUp(name);
 
@@ -108,7 +104,7 @@ namespace Tests.App
             AppScreen.Do("tap Create");
             Screen.WaitFor("ic_call_end_white_24dp");
             var call = Backend.Call(HttpMethod.Post, $"/calls/{room}/join", guest.Token, ("name", room));
-            guest.Enter(call);
+            Enter(guest, call);
             OnTheCall(call);
             guest.Send("call:" + call["id"], "call:members:toggle-media", new JObject { { "type", "audio" }, { "userId", guest.Id }, { "requesterId", guest.Id } });
             Assert.True(Backend.Until(() => (bool)Backend.Call(HttpMethod.Get, $"/calls/{call["id"]}/members", guest.Token).Single(m => (int)m["user"]["id"] == guest.Id)["muted"]));
@@ -130,7 +126,7 @@ namespace Tests.App
         {
             using var owner = new Peer("own");
             var call = Backend.Call(HttpMethod.Post, "/calls", owner.Token, ("ownerId", owner.Id.ToString()), ("name", AppScreen.NewName("room")), ("type", "AO"));
-            owner.Enter(call);
+            Enter(owner, call);
             var guest = LogIn("gst");
             AppScreen.Do("tap New video chat");
             AppScreen.Do("type Room " + call["name"]);
@@ -157,7 +153,7 @@ namespace Tests.App
             using var owner = new Peer("own");
             var first = Backend.Call(HttpMethod.Post, "/calls", owner.Token, ("ownerId", owner.Id.ToString()), ("name", AppScreen.NewName("room")), ("type", "N"));
             var second = Backend.Call(HttpMethod.Post, "/calls", owner.Token, ("ownerId", owner.Id.ToString()), ("name", AppScreen.NewName("room")), ("type", "N"));
-            owner.Enter(second);
+            Enter(owner, second);
             var guest = LogIn("gst");
             foreach (var call in new[] { first, second })
             {
@@ -182,7 +178,7 @@ namespace Tests.App
         {
             using var friend = new Peer("fri");
             var me = LogIn("me");
-            friend.Ring(me);
+            Ring(friend, me);
             Screen.WaitFor("is calling you");
             AppScreen.Do("tap Decline");
 
@@ -221,95 +217,30 @@ namespace Tests.App
             }
             AppScreen.Start(AppScreen.NewAppData());
             AppScreen.LogIn(name);
-            Screen.WaitFor("tabs: *Contacts*");
-            Assert.True(Backend.Until(() => (string)Backend.Call(HttpMethod.Get, "/user", token)["status"] == "online", SocketConnectSeconds));
+            Assert.True(Backend.Until(() => (string)Backend.Call(HttpMethod.Get, "/user", token)["status"] == "online"));
             return id;
         }
 
-        /// <summary>The other user of a call: REST for the call, 002's socket client for the events, the video SDK stand-in for a stream.</summary>
-        private class Peer : IDisposable
+        /// <summary>The peer becomes a member of the call, listens to it and publishes a stream named as the app names its own.</summary>
+        private void Enter(Peer peer, JToken call)
         {
-            private readonly SocketIoServer socket;
-            private readonly BlockingCollection<JObject> received = new BlockingCollection<JObject>();
-            private OpenTok.Session session;
-
-            public Peer(string prefix)
-            {
-                Name = AppScreen.NewName(prefix);
-                (Id, Token) = Backend.SignUp(Name);
-                var uri = new Uri(Backend.Url);
-                // A try that stalls (see SocketConnectSeconds) is dropped for a new one after five seconds.
-                for (var tries = 0; socket == null && tries < 10; tries++)
-                {
-                    var client = new SocketIoServer();
-                    var connected = new ManualResetEventSlim();
-                    client.Connected += () => connected.Set();
-                    client.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
-                    client.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-                    if (connected.Wait(TimeSpan.FromSeconds(5)))
-                    {
-                        socket = client;
-                    }
-                    else
-                    {
-                        client.Disconnect();
-                    }
-                }
-                Assert.NotNull(socket);
-                Subscribe("user:" + Id);
-            }
-
-            public string Name { get; }
-            public int Id { get; }
-            public string Token { get; }
-
-            public void Subscribe(string channel) => socket.Emit("subscribe", new JObject { { "token", Token }, { "channel", channel } });
-
-            public void Send(string channel, string eventName, JObject payload) =>
-                socket.Emit(EmitType.Send, new JObject { { "token", Token }, { "channel", channel }, { "eventName", eventName }, { "payload", payload } });
-
-            public JObject Receive(string eventName)
-            {
-                while (received.TryTake(out var message, TimeSpan.FromSeconds(20)))
-                {
-                    if ((string)message["eventName"] == eventName)
-                    {
-                        return message;
-                    }
-                }
-                throw new TimeoutException(eventName + " did not come");
-            }
-
-            /// <summary>Becomes a member of the call, listens to it and publishes a stream named as the app names its own.</summary>
-            public void Enter(JToken call)
-            {
-                var token = (string)Backend.Call(HttpMethod.Post, $"/calls/{call["id"]}/opentok/token", Token)["token"];
-                Subscribe("call:" + call["id"]);
-                session = new OpenTok.Session((string)call["opentokSessionId"]);
-                session.Connect(token);
-                session.Publish($"{call["id"]}-{Id}");
-            }
-
-            /// <summary>Starts a direct video call to the user as the app's caller does: the call, its stream, then the ring.</summary>
-            public JToken Ring(int calleeId)
-            {
-                var call = Backend.Call(HttpMethod.Post, "/calls", Token, ("ownerId", Id.ToString()), ("name", Guid.NewGuid().ToString()), ("type", "N"));
-                Enter(call);
-                Send("user:" + calleeId, "user:call:incoming", new JObject { { "call", new JObject { { "id", call["id"] } } } });
-                return call;
-            }
-
-            public void Dispose()
-            {
-                // The app leaves first, so no news of this peer reaches an app that the next test replaces.
-                TextPlatform.MainThread.Invoke(() =>
-                {
-                    Com.BribeRa.VideoChat.VideoChatApp.SocketServer.Disconnect();
-                    return true;
-                });
-                session?.Disconnect();
-                socket.Disconnect();
-            }
+            var token = (string)Backend.Call(HttpMethod.Post, $"/calls/{call["id"]}/opentok/token", peer.Token)["token"];
+            peer.Subscribe("call:" + call["id"]);
+            var session = new OpenTok.Session((string)call["opentokSessionId"]);
+            session.Connect(token);
+            session.Publish($"{call["id"]}-{peer.Id}");
+            sessions.Add(session);
         }
+
+        /// <summary>The peer starts a direct video call to the user as the app's caller does: the call, its stream, then the ring.</summary>
+        private JToken Ring(Peer caller, int calleeId)
+        {
+            var call = Backend.Call(HttpMethod.Post, "/calls", caller.Token, ("ownerId", caller.Id.ToString()), ("name", Guid.NewGuid().ToString()), ("type", "N"));
+            Enter(caller, call);
+            caller.Send("user:" + calleeId, "user:call:incoming", new JObject { { "call", new JObject { { "id", call["id"] } } } });
+            return call;
+        }
+
+        public void Dispose() => sessions.ForEach(session => session.Disconnect());
     }
 }

@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using Com.BribeRa.Mobile.SocketServer;
-using Com.BribeRa.Mobile.SocketServer.SocketIo;
 using Com.BribeRa.VideoChat;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms.TextScreen;
@@ -21,9 +18,9 @@ namespace Tests.App
             using var bob = new Peer("bob");
             var older = Room(token, "G", "Older", bob.Id);
             var newer = Room(token, "G", "Newer", bob.Id);
-            bob.Say(older, "first");
+            Say(bob, older, "first");
             System.Threading.Thread.Sleep(1100); // the app keeps message times to the second
-            bob.Say(newer, "latest");
+            Say(bob, newer, "latest");
 
             LogInToChats(name);
             var screen = Screen.WaitFor("Older | first");
@@ -74,8 +71,8 @@ namespace Tests.App
             AppScreen.Do("tap Done");
             Screen.WaitFor("== B " + bob.Name + " ==");
 
-            Assert.Equal("Pals", (string)cat.WaitFor("chatRoom:invite")["payload"]["room"]["name"]);
-            var invites = new[] { bob.WaitFor("chatRoom:invite"), bob.WaitFor("chatRoom:invite") };
+            Assert.Equal("Pals", (string)cat.Receive("chatRoom:invite")["payload"]["room"]["name"]);
+            var invites = new[] { bob.Receive("chatRoom:invite"), bob.Receive("chatRoom:invite") };
             Assert.Equal(new[] { "G", "DM" }, invites.Select(x => (string)x["payload"]["room"]["type"]));
         }
 
@@ -94,7 +91,7 @@ namespace Tests.App
             AppScreen.Do("type Type a message hello bob");
             AppScreen.Do("tap ic_send_black_24dp");
             Screen.WaitFor("- hello bob");
-            bob.Say(room, "hi ann");
+            Say(bob, room, "hi ann");
             Screen.WaitFor(bob.Name + " | hi ann");
             Assert.True(Backend.Until(() => VideoChatApp.Database.RetrieveChatRoom(room).Messages.Count == 2));
             Assert.Equal(new[] { "hello bob", "hi ann" }, VideoChatApp.Database.RetrieveChatRoom(room).Messages.Select(m => m.Text));
@@ -106,7 +103,7 @@ namespace Tests.App
             AppScreen.Do("tap View gallery");
 
             Screen.WaitFor("- IMG_");
-            Assert.Equal("image/png", (string)bob.WaitFor("chatRoom:message:add", x => x["payload"]["attachments"].Any())["payload"]["attachments"][0]["mimetype"]);
+            Assert.Equal("image/png", (string)bob.Receive("chatRoom:message:add", x => x["payload"]["attachments"].Any())["payload"]["attachments"][0]["mimetype"]);
         }
 
         [Fact]
@@ -128,7 +125,7 @@ namespace Tests.App
             Assert.Contains(cat.Name, Screen.WaitFor(bob.Name));
             AppScreen.Do("tap ic_remove_circle_outline_black_24dp");
             AppScreen.Do("tap Yes");
-            Assert.Equal(bob.Id, (int)bob.WaitFor("chatRoom:member:kick")["payload"]["member"]["id"]);
+            Assert.Equal(bob.Id, (int)bob.Receive("chatRoom:member:kick")["payload"]["member"]["id"]);
             AppScreen.Do("back");
             AppScreen.Do("tap Leave");
             AppScreen.Do("tap OK");
@@ -146,7 +143,7 @@ namespace Tests.App
 
             LogInToChats(name);
             Tap("Club");
-            bob.Send(room, "chatRoom:member:kick", new JObject { { "member", new JObject { { "id", id } } } });
+            bob.Send("chatRoom:" + room, "chatRoom:member:kick", new JObject { { "member", new JObject { { "id", id } } } });
             Screen.WaitFor("You were removed from this conversation");
             AppScreen.Do("tap OK");
 
@@ -163,7 +160,7 @@ namespace Tests.App
 
             LogInToChats(name);
             Screen.WaitFor(bob.Name);
-            bob.Say(room, "ping");
+            Say(bob, room, "ping");
             Screen.WaitFor(">> " + bob.Name + ": ping");
             AppScreen.Do("tap ping");
 
@@ -205,56 +202,11 @@ namespace Tests.App
             Backend.Call(HttpMethod.Put, "/user/friends/requests/" + request["id"], token);
         }
 
-        /// <summary>Another user, acting through the backend's REST calls and a socket of their own, as their app would.</summary>
-        private sealed class Peer : IDisposable
+        /// <summary>The peer sends a text to the room and waits until the server has kept it.</summary>
+        private static void Say(Peer peer, string room, string text)
         {
-            private readonly SocketIoServer socket = new SocketIoServer();
-            private readonly BlockingCollection<JObject> received = new BlockingCollection<JObject>();
-
-            public Peer(string prefix)
-            {
-                (Name, Id, Token) = User(prefix);
-                socket.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
-                var uri = new Uri(Backend.Url);
-                socket.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-                Assert.True(Backend.Until(socket.IsConnected));
-                socket.Emit("subscribe", new JObject { { "token", Token }, { "channel", "user:" + Id } });
-                // The server takes a socket's messages in order: this comes back once the subscription stands.
-                socket.Emit(EmitType.Send, new JObject { { "token", Token }, { "channel", "user:" + Id }, { "eventName", "user:friendRequest" } });
-                WaitFor("user:friendRequest");
-            }
-
-            public string Name { get; }
-
-            public int Id { get; }
-
-            public string Token { get; }
-
-            public void Send(string room, string eventName, JObject payload)
-            {
-                socket.Emit(EmitType.Send, new JObject { { "token", Token }, { "channel", "chatRoom:" + room }, { "eventName", eventName }, { "payload", payload } });
-            }
-
-            /// <summary>Sends a text to the room and waits until the server has kept it.</summary>
-            public void Say(string room, string text)
-            {
-                Send(room, "chatRoom:message:add", new JObject { { "message", text } });
-                WaitFor("chatRoom:message:add", x => (string)x["payload"]["message"] == text);
-            }
-
-            public JObject WaitFor(string eventName, Func<JObject, bool> matches = null)
-            {
-                while (received.TryTake(out var item, TimeSpan.FromSeconds(20)))
-                {
-                    if ((string)item["eventName"] == eventName && (matches == null || matches(item)))
-                    {
-                        return item;
-                    }
-                }
-                throw new TimeoutException(eventName + " did not come");
-            }
-
-            public void Dispose() => socket.Disconnect();
+            peer.Send("chatRoom:" + room, "chatRoom:message:add", new JObject { { "message", text } });
+            peer.Receive("chatRoom:message:add", x => (string)x["payload"]["message"] == text);
         }
     }
 }

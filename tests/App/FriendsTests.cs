@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
-using Com.BribeRa.Mobile.SocketServer;
 using Com.BribeRa.VideoChat.Models;
 using Com.BribeRa.VideoChat.Pages;
 using Com.BribeRa.VideoChat.Views;
@@ -12,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.TextScreen;
 using Xunit;
-using Socket = Com.BribeRa.Mobile.SocketServer.SocketIo.SocketIoServer;
 
 namespace Tests.App
 {
@@ -38,9 +34,9 @@ namespace Tests.App
             Assert.DoesNotContain(abe.Name, Screen.Render());
 
             Assert.True(SeesOnline(amy.Token));
-            var socket = Listen(amy.Id, amy.Token, new BlockingCollection<IEventResponse>());
+            var socket = new Peer(amy.Name, (amy.Id, amy.Token));
             Assert.True(Backend.Until(() => ShowsOnline(amy.Name)));
-            socket.Disconnect();
+            socket.Dispose();
             Assert.True(Backend.Until(() => !ShowsOnline(amy.Name)));
         }
 
@@ -51,8 +47,7 @@ namespace Tests.App
             Backend.SignUp(query + "me");
             var others = Enumerable.Range(10, 21).Select(number => query + number).ToList();
             var (id, token) = others.Select(name => Backend.SignUp(name)).Last();
-            var received = new BlockingCollection<IEventResponse>();
-            var socket = Listen(id, token, received);
+            using var invitee = new Peer(others.Last(), (id, token));
             AppScreen.Start(AppScreen.NewAppData());
             AppScreen.LogIn(query + "me");
             Screen.WaitFor("tabs: *Contacts*");
@@ -65,15 +60,13 @@ namespace Tests.App
             AppScreen.Do("tap ic_add_circle_outline_black_24dp");
             Screen.WaitFor("Sent friend requests (1)");
 
-            Assert.True(received.TryTake(out var arrived, TimeSpan.FromSeconds(10)));
-            Assert.Equal("user:friendRequest", arrived.GetEventType());
+            invitee.Receive("user:friendRequest");
             Assert.Equal(query + "me", (string)Backend.Call(HttpMethod.Get, "/user/friends/requests", token).Single()["requestor"]["username"]);
             AppScreen.Do("tap ic_remove_circle_outline_black_24dp");
             Screen.WaitFor("Cancel your friend request to " + others.Last());
             AppScreen.Do("tap OK");
             Screen.WaitGone("Sent friend requests");
             Assert.Empty(Backend.Call(HttpMethod.Get, "/user/friends/requests", token));
-            socket.Disconnect();
         }
 
         [Fact]
@@ -90,14 +83,10 @@ namespace Tests.App
             Screen.WaitFor(early);
 
             Backend.Call(HttpMethod.Post, "/user/friends/requests", lateToken, ("requesteeId", myId.ToString()));
-            var socket = Listen(lateId, lateToken, new BlockingCollection<IEventResponse>());
-            socket.Emit("send", new JObject
-            {
-                { "token", lateToken }, { "channel", "user:" + myId }, { "eventName", "user:friendRequest" },
-                { "payload", new JObject { { "user", new JObject { { "id", myId } } } } }
-            });
+            var socket = new Peer(late, (lateId, lateToken));
+            socket.Send("user:" + myId, "user:friendRequest", new JObject { { "user", new JObject { { "id", myId } } } });
             Screen.WaitFor("Friend requests (2)");
-            socket.Disconnect();
+            socket.Dispose();
             AppScreen.Do("tap ic_remove_circle_outline_black_24dp");
             Screen.WaitFor("Decline the friend request of " + early);
             AppScreen.Do("tap Decline");
@@ -181,20 +170,6 @@ namespace Tests.App
 
         /// <summary>Whether the friend sees the app's user online: the app's socket has subscribed.</summary>
         private static bool SeesOnline(string friendToken) => Backend.Until(() => (string)Backend.Call(HttpMethod.Get, "/user/friends", friendToken).Single()["friend"]["status"] == "online");
-
-        /// <summary>The other user's socket, subscribed to its own channel as the app subscribes.</summary>
-        private static Socket Listen(int id, string token, BlockingCollection<IEventResponse> received)
-        {
-            var socket = new Socket();
-            var connected = new ManualResetEventSlim();
-            socket.Connected += () => connected.Set();
-            socket.EventReceived += (sender, args) => received.Add(args.Response);
-            var uri = new Uri(Backend.Url);
-            socket.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)));
-            socket.Emit("subscribe", new JObject { { "token", token }, { "channel", "user:" + id } });
-            return socket;
-        }
 
         /// <summary>Whether the friend's row on the Friends tab has its online dot.</summary>
         private static bool ShowsOnline(string name) => TextPlatform.MainThread.Invoke(() =>

@@ -24,7 +24,7 @@ namespace Examples
     public static class NotificationsExample
     {
         private static readonly HttpClient client = new HttpClient();
-        private static readonly string services = Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://127.0.0.1:5080";
+        private static readonly string services = Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://localhost:5080";
 
         private static JToken Call(string path, string token, params (string Key, string Value)[] form)
         {

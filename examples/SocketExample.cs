@@ -15,7 +15,7 @@ namespace Examples
     {
         public static void Run()
         {
-            var services = new Uri(Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://127.0.0.1:5080");
+            var services = new Uri(Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://localhost:5080");
             var name = "example" + DateTime.Now.Ticks % 100000;
             var http = new HttpClient { BaseAddress = services };
             http.PostAsync("/users", new FormUrlEncodedContent(new Dictionary<string, string> { { "username", name }, { "password", "secret1" }, { "email", name + "@mail.example" } })).Wait();

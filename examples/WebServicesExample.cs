@@ -27,7 +27,7 @@ namespace Examples
         public static void Run()
         {
             TextPlatform.Init();
-            var services = Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://127.0.0.1:5080";
+            var services = Environment.GetEnvironmentVariable("VC_SERVICES") ?? "http://localhost:5080";
             var name = "example" + DateTime.Now.Ticks % 100000;
             var viewModel = new SessionViewModel();
             viewModel.SessionTimeout += (sender, args) => Console.WriteLine("SessionTimeout raised");

@@ -40,7 +40,7 @@ namespace Tests
                     {
                         Start();
                     }
-                    return "http://127.0.0.1:" + port;
+                    return "http://localhost:" + port;
                 }
             }
         }
@@ -87,10 +87,10 @@ namespace Tests
             return answer["result"] ?? answer["error"];
         }
 
-        /// <summary>Asks again for up to ten seconds (or as many as given) until the condition holds.</summary>
-        public static bool Until(Func<bool> condition, int seconds = 10)
+        /// <summary>Asks again for up to ten seconds until the condition holds.</summary>
+        public static bool Until(Func<bool> condition)
         {
-            for (var i = 0; i < seconds * 10 && !condition(); i++)
+            for (var i = 0; i < 100 && !condition(); i++)
             {
                 System.Threading.Thread.Sleep(100);
             }

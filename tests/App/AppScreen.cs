@@ -40,9 +40,7 @@ namespace Tests.App
             Do("type Username " + username);
             Do("type Password " + password);
             Do("tap Log in");
-            Screen.WaitFor("tabs: *Contacts*");
-            // Now and then the socket client's try to connect stalls until its own 20 seconds' timeout, and its next try connects.
-            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), 60));
+            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected()));
         }
 
         /// <summary>Runs a typed line and fails when the screen has nothing that answers to it.</summary>

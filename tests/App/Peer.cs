@@ -13,7 +13,7 @@ namespace Tests.App
     /// </summary>
     public sealed class Peer : IDisposable
     {
-        private SocketIoServer socket;
+        private readonly SocketIoServer socket = new SocketIoServer();
         private readonly BlockingCollection<JObject> received = new BlockingCollection<JObject>();
 
         /// <summary>A new user, signed up.</summary>
@@ -39,24 +39,11 @@ namespace Tests.App
         private void Listen()
         {
             var uri = new Uri(Backend.Url);
-            // Now and then the socket client's try to connect stalls until its own 20 seconds' timeout: such a try is dropped for a new one.
-            for (var tries = 0; socket == null && tries < 10; tries++)
-            {
-                var client = new SocketIoServer();
-                var connected = new ManualResetEventSlim();
-                client.Connected += () => connected.Set();
-                client.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
-                client.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-                if (connected.Wait(TimeSpan.FromSeconds(5)))
-                {
-                    socket = client;
-                }
-                else
-                {
-                    client.Disconnect();
-                }
-            }
-            Assert.NotNull(socket);
+            var connected = new ManualResetEventSlim();
+            socket.Connected += () => connected.Set();
+            socket.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
+            socket.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)));
             Subscribe("user:" + Id);
             // The server takes a socket's messages in order: this comes back once the subscription stands.
             Send("user:" + Id, "user:friendRequest", null);

@@ -62,7 +62,7 @@ namespace Tests.App
             Screen.WaitFor("== Crop image ==");
             AppScreen.Do("tap Save");
 
-            var screen = Screen.WaitFor("[" + Backend.Url + "/files/");
+            var screen = Screen.WaitFor(new Uri(Backend.Url).Port + "/files/");
             var url = (string)Backend.Call(HttpMethod.Post, "/session", null, ("username", name), ("password", "secret1"))["User"]["profileImageUrl"];
             Assert.Contains("[" + url + "]", screen);
         }

@@ -22,8 +22,7 @@ namespace Tests.SocketServer
             var uri = new Uri(Backend.Url);
 
             server.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            // Now and then the client's try to connect stalls until its own 20 seconds' timeout, and its next try connects.
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(60)));
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)));
             server.Emit("subscribe", new JObject { { "token", token }, { "channel", $"user:{id}" } });
             Thread.Sleep(500);
             server.Emit(EmitType.Send, new JObject

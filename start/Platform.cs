@@ -58,7 +58,7 @@ namespace Start
 
             public void RestoreNavigation() => Screen.Print("(navigation bar back)");
         }
-    
+
         /// <summary>The call's session over the video SDK stand-in: the others' streams come and go as "add.stream" and "remove.stream".</summary>
         private class OpenTokService : IOpenTokService
         {

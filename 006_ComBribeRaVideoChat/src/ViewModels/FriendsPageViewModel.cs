@@ -148,7 +148,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task<bool> DeleteFriendRequest(int requestId)
         {
             var isSuccess = true;
-            var response = await Delete<WebServiceError>(string.Format(WebServices.PutUserFriendRequest, requestId), "DeleteFriendRequest");
+            var response = await Delete<WebServiceError>(string.Format(WebServices.DeleteUserFriendRequest, requestId), "DeleteFriendRequest");
 
             if (response.IsError)
             {

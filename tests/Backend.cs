@@ -87,10 +87,15 @@ namespace Tests
             return answer["result"] ?? answer["error"];
         }
 
-        /// <summary>Asks again for up to ten seconds until the condition holds.</summary>
-        public static bool Until(Func<bool> condition)
+        /// <summary>
+        /// Now and then the socket client's connect stalls until its own 20 seconds' timeout, and its next try connects.
+        /// </summary>
+        public const int SocketConnectSeconds = 60;
+
+        /// <summary>Asks again for up to ten seconds (or as many as given) until the condition holds.</summary>
+        public static bool Until(Func<bool> condition, int seconds = 10)
         {
-            for (var i = 0; i < 100 && !condition(); i++)
+            for (var i = 0; i < seconds * 10 && !condition(); i++)
             {
                 System.Threading.Thread.Sleep(100);
             }

@@ -40,7 +40,7 @@ namespace Tests.App
             Do("type Username " + username);
             Do("type Password " + password);
             Do("tap Log in");
-            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected()));
+            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), Backend.SocketConnectSeconds));
         }
 
         /// <summary>Runs a typed line and fails when the screen has nothing that answers to it.</summary>

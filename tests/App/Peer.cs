@@ -43,7 +43,7 @@ namespace Tests.App
             socket.Connected += () => connected.Set();
             socket.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
             socket.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(Backend.SocketConnectSeconds)));
             Subscribe("user:" + Id);
             // The server takes a socket's messages in order: this comes back once the subscription stands.
             Send("user:" + Id, "user:friendRequest", null);

@@ -22,7 +22,7 @@ namespace Tests.SocketServer
             var uri = new Uri(Backend.Url);
 
             server.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(Backend.SocketConnectSeconds)));
             server.Emit("subscribe", new JObject { { "token", token }, { "channel", $"user:{id}" } });
             Thread.Sleep(500);
             server.Emit(EmitType.Send, new JObject

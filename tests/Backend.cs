@@ -88,9 +88,10 @@ namespace Tests
         }
 
         /// <summary>
-        /// Now and then the socket client's connect stalls until its own 20 seconds' timeout, and its next try connects.
+        /// Now and then the socket client's connect stalls (until its own 20 seconds' timeout, or for good): a socket not
+        /// connected by then is given up for a new one.
         /// </summary>
-        public const int SocketConnectSeconds = 60;
+        public const int SocketConnectSeconds = 15;
 
         /// <summary>Asks again for up to ten seconds (or as many as given) until the condition holds.</summary>
         public static bool Until(Func<bool> condition, int seconds = 10)

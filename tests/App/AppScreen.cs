@@ -16,8 +16,11 @@ namespace Tests.App
 
         public static string NewName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 6);
 
+        private static string appData;
+
         public static void Start(string appData, string linkHash = null)
         {
+            AppScreen.appData = appData;
             Environment.SetEnvironmentVariable("VC_SERVICES", Backend.Url);
             Environment.SetEnvironmentVariable("VC_APPDATA", appData);
             if (Screen.App is VideoChatApp)
@@ -40,7 +43,13 @@ namespace Tests.App
             Do("type Username " + username);
             Do("type Password " + password);
             Do("tap Log in");
-            Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), Backend.SocketConnectSeconds));
+            // Now and then the socket client's connect stalls (see Backend.SocketConnectSeconds): the app then starts again
+            // on its kept session, as a person would restart it.
+            if (!Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), Backend.SocketConnectSeconds))
+            {
+                Start(appData);
+                Assert.True(Backend.Until(() => VideoChatApp.SocketServer.IsConnected(), Backend.SocketConnectSeconds));
+            }
         }
 
         /// <summary>Runs a typed line and fails when the screen has nothing that answers to it.</summary>

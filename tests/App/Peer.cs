@@ -13,7 +13,7 @@ namespace Tests.App
     /// </summary>
     public sealed class Peer : IDisposable
     {
-        private readonly SocketIoServer socket = new SocketIoServer();
+        private SocketIoServer socket;
         private readonly BlockingCollection<JObject> received = new BlockingCollection<JObject>();
 
         /// <summary>A new user, signed up.</summary>
@@ -39,11 +39,23 @@ namespace Tests.App
         private void Listen()
         {
             var uri = new Uri(Backend.Url);
-            var connected = new ManualResetEventSlim();
-            socket.Connected += () => connected.Set();
-            socket.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
-            socket.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(Backend.SocketConnectSeconds)));
+            for (var tries = 0; socket == null && tries < 5; tries++)
+            {
+                var client = new SocketIoServer();
+                var connected = new ManualResetEventSlim();
+                client.Connected += () => connected.Set();
+                client.EventReceived += (sender, args) => received.Add((JObject)args.Response.GetResponse());
+                client.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
+                if (connected.Wait(TimeSpan.FromSeconds(Backend.SocketConnectSeconds)))
+                {
+                    socket = client;
+                }
+                else
+                {
+                    client.Disconnect();
+                }
+            }
+            Assert.NotNull(socket);
             Subscribe("user:" + Id);
             // The server takes a socket's messages in order: this comes back once the subscription stands.
             Send("user:" + Id, "user:friendRequest", null);

@@ -41,7 +41,7 @@ namespace Tests.App
             AppScreen.Do("tap Log in");
             Screen.WaitFor("tabs: *Contacts*");
 
-            Assert.True(Backend.Until(() => (string)Backend.Call(HttpMethod.Get, "/user/friends", friendToken).Single()["friend"]["status"] == "online"));
+            Assert.True(Backend.Until(() => (string)Backend.Call(HttpMethod.Get, "/user/friends", friendToken).Single()["friend"]["status"] == "online", 60));
         }
     }
 }

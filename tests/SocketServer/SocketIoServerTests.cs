@@ -22,7 +22,8 @@ namespace Tests.SocketServer
             var uri = new Uri(Backend.Url);
 
             server.Connect("ws://" + uri.Host + ":" + uri.Port, uri.Port);
-            Assert.True(connected.Wait(TimeSpan.FromSeconds(Backend.SocketConnectSeconds)));
+            // A connect that stalls (see Backend.SocketConnectSeconds) ends at the client's own timeout, and its next try connects.
+            Assert.True(connected.Wait(TimeSpan.FromSeconds(60)));
             server.Emit("subscribe", new JObject { { "token", token }, { "channel", $"user:{id}" } });
             Thread.Sleep(500);
             server.Emit(EmitType.Send, new JObject

@@ -20,7 +20,7 @@ namespace Tests.Database
             var database = VideoChatApp.Database;
             var friends = JsonConvert.DeserializeObject<List<UserFriend>>($"[{{\"id\":7,\"friendId\":2,\"isFavorite\":false,\"friend\":{Bob}}}]");
             var rooms = JsonConvert.DeserializeObject<List<ChatRoom>>($"[{{\"id\":\"r1\",\"ownerId\":1,\"type\":\"DM\",\"name\":\"\",\"isArchived\":false,\"members\":[{Ann},{{\"user\":{Bob}}}]}}]");
-            var messages = JsonConvert.DeserializeObject<List<Message>>($"[{{\"id\":5,\"chatRoomId\":\"r1\",\"message\":\"hello\",\"user\":{Bob},\"createdAt\":\"2026-12-01T10:00:00Z\"}}]");
+            var messages = new List<Message> { new Message { ChatRoomId = "r1", Id = 5, UserId = 2, CreateDate = new System.DateTime(2026, 12, 1, 10, 0, 0), Text = "hello", SenderName = "Bob" } };
             var calls = JsonConvert.DeserializeObject<List<CallHistory>>($"[{{\"id\":3,\"caller\":{Ann},\"callee\":{Bob},\"type\":\"N\",\"createdAt\":\"2026-12-01T09:00:00Z\"}},"
                 + $"{{\"id\":4,\"caller\":{Bob},\"callee\":{Ann},\"type\":\"N\",\"answeredAt\":\"2026-12-02T09:00:05Z\",\"createdAt\":\"2026-12-02T09:00:00Z\"}}]");
 

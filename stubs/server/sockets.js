@@ -262,7 +262,7 @@ const handlers = {
     }
     const member = call.members.find((m) => m.userId === userId);
     if (!member) return [404, 'That person is not in this call.'];
-    member[flag] = true;
+    member[flag] = !member[flag];
     publish(`user:${userId}`, eventName, channel, out);
   },
 

@@ -33,7 +33,8 @@ namespace Tests.App
             AppScreen.Start(AppScreen.NewAppData());
 
             AppScreen.Do("type Username " + name);
-            Assert.NotNull(Screen.Do("tap Log in"));
+            Screen.WaitFor("[Log in] (disabled)");
+            Assert.Equal("nothing to tap called 'Log in'", Screen.Do("tap Log in"));
             AppScreen.Do("type Password wrong");
             AppScreen.Do("tap Log in");
             Screen.WaitFor("The username or password is incorrect");

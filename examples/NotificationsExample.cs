@@ -8,6 +8,7 @@ using Android.Content;
 using Com.BribeRa.VideoChat;
 using Com.BribeRa.VideoChat.Activities;
 using Com.BribeRa.VideoChat.Analytics;
+using Com.BribeRa.VideoChat.Constants;
 using Com.BribeRa.VideoChat.Droid.Notifications;
 using Com.BribeRa.VideoChat.Helpers;
 using Firebase.Messaging;
@@ -18,8 +19,8 @@ namespace Examples
 {
     /// <summary>
     /// 007: push messages (an incoming call, a chat message, a friend request) turned into notifications, the call
-    /// declined and answered from its notification, and a refreshed token handed to the app, against the service
-    /// that VC_SERVICES names.
+    /// declined and answered from its notification, a refreshed token handed to the app, and a call's link opened in the
+    /// running app, against the service that VC_SERVICES names.
     /// </summary>
     public static class NotificationsExample
     {
@@ -107,6 +108,18 @@ namespace Examples
             Console.WriteLine($"   kept in the settings: {Settings.FmDeviceToken}");
             var answer = reply.SkipWhile(line => line != "UpdateFmTokenCompleted").Where(line => line.StartsWith("StatusCode:") || line.StartsWith("Response:"));
             Console.WriteLine($"   handed to the app, which registered the device: POST /user/devices/{Settings.FmDeviceToken}, server's reply: {string.Join(", ", answer)}");
+
+            Console.WriteLine("3. A call's link opened while the app runs");
+            Screen.Do("tap ic_call_end_white_24dp");
+            Screen.WaitGone("ic_call_end_white_24dp");
+            var linkedId = (string)Call("/calls", (string)caller["token"], ("ownerId", (string)caller["User"]["id"]), ("name", "linked" + DateTime.Now.Ticks % 100000), ("type", "N"))["id"];
+            context.StartActivity(new Intent(context, typeof(MainActivity)).SetData(Android.Net.Uri.Parse(string.Format(WebServices.LaunchFromUrl, linkedId))));
+            until = DateTime.UtcNow.AddSeconds(20);
+            while (!Screen.Transcript.Contains($"(publishing {linkedId}-") && DateTime.UtcNow < until)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            Console.WriteLine($"   {string.Format(WebServices.LaunchFromUrl, linkedId)} sent to MainActivity: the app is on that room's call: {Screen.Transcript.Contains($"(publishing {linkedId}-")}");
         }
     }
 }

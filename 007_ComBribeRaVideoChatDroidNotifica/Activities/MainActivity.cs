@@ -1,16 +1,20 @@
 using Android.App;
+using Android.Content;
 using Android.OS;
 using AndroidX.Core.App;
+using Com.BribeRa.VideoChat.Constants;
 using Com.BribeRa.VideoChat.Droid.Notifications;
 using Xamarin.Forms.TextScreen;
 
 namespace Com.BribeRa.VideoChat.Activities
 {
     /// <summary>
-    /// The app's activity. Started by a notification, it loads the app with what the intent carries (the call
-    /// answered, the chat room), or hands it to the app already running: the call, the chat room or the friends page.
+    /// The app's activity. Started by a notification or a call's link, it loads the app with what the intent carries
+    /// (the linked room, the call answered, the chat room), or hands it to the app already running: the linked room,
+    /// the call, the chat room or the friends page.
     /// </summary>
     [Activity(MainLauncher = true)]
+    [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataScheme = "https", DataHost = "video-chat.example")]
     public class MainActivity : Activity
     {
         protected override void OnCreate(Bundle savedInstanceState)
@@ -20,6 +24,8 @@ namespace Com.BribeRa.VideoChat.Activities
             string chatRoomId = Intent.GetStringExtra(FirebaseReceivingService.ChatRoomId);
             bool friendRequest = Intent.GetBooleanExtra(FirebaseReceivingService.FriendRequest, false);
             int notificationId = Intent.GetIntExtra(NotificationActivity.NotificationId, -1);
+            string linkPrefix = string.Format(WebServices.LaunchFromUrl, "");
+            string chatHashFromUrl = Intent.DataString != null && Intent.DataString.StartsWith(linkPrefix) ? Intent.DataString.Substring(linkPrefix.Length) : null;
 
             // An action does not close its notification: the call's answer action names it.
             if (notificationId != -1)
@@ -31,12 +37,16 @@ namespace Com.BribeRa.VideoChat.Activities
             if (app == null)
             {
                 // The text screen is the Forms platform here: it loads the app.
-                Screen.Start(() => new VideoChatApp(null, callId, chatRoomId));
+                Screen.Start(() => new VideoChatApp(chatHashFromUrl, callId, chatRoomId));
                 return;
             }
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                if (!string.IsNullOrWhiteSpace(callId))
+                if (!string.IsNullOrWhiteSpace(chatHashFromUrl))
+                {
+                    VideoChatApp.LoadVideoChat(chatHashFromUrl);
+                }
+                else if (!string.IsNullOrWhiteSpace(callId))
                 {
                     app.VideoCallAnswered(callId);
                 }

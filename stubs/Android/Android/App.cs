@@ -30,6 +30,12 @@ namespace Android.App
         }
 
         public string[] Actions { get; private set; }
+
+        public string[] Categories { get; set; }
+
+        public string DataScheme { get; set; }
+
+        public string DataHost { get; set; }
     }
 
     public class Service : Context

@@ -1,4 +1,4 @@
-// Stand-in for android.content: the app's context (granting the permissions its manifest names, its package, resources and system services, starting activities), intents with their extras, and the app's string resources.
+// Stand-in for android.content: the app's context (granting the permissions its manifest names, its package, resources and system services, starting activities), intents with their extras and the link they view, and the app's string resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +76,10 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+
         private readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
         public Intent(Context packageContext, Type type)
@@ -89,6 +93,17 @@ namespace Android.Content
         public Type Component { get; private set; }
 
         public ActivityFlags Flags { get; private set; }
+
+        /// <summary>
+        /// The link the intent views, as text.
+        /// </summary>
+        public string DataString { get; private set; }
+
+        public Intent SetData(Android.Net.Uri data)
+        {
+            DataString = data.ToString();
+            return this;
+        }
 
         public Intent AddFlags(ActivityFlags flags)
         {

@@ -113,13 +113,14 @@ namespace Examples
             Screen.Do("tap ic_call_end_white_24dp");
             Screen.WaitGone("ic_call_end_white_24dp");
             var linkedId = (string)Call("/calls", (string)caller["token"], ("ownerId", (string)caller["User"]["id"]), ("name", "linked" + DateTime.Now.Ticks % 100000), ("type", "N"))["id"];
-            context.StartActivity(new Intent(context, typeof(MainActivity)).SetData(Android.Net.Uri.Parse(string.Format(WebServices.LaunchFromUrl, linkedId))));
+            var link = string.Format(WebServices.LaunchFromUrl, linkedId);
+            context.StartActivity(new Intent(context, typeof(MainActivity)).SetData(Android.Net.Uri.Parse(link)));
             until = DateTime.UtcNow.AddSeconds(20);
             while (!Screen.Transcript.Contains($"(publishing {linkedId}-") && DateTime.UtcNow < until)
             {
                 System.Threading.Thread.Sleep(100);
             }
-            Console.WriteLine($"   {string.Format(WebServices.LaunchFromUrl, linkedId)} sent to MainActivity: the app is on that room's call: {Screen.Transcript.Contains($"(publishing {linkedId}-")}");
+            Console.WriteLine($"   {link} sent to MainActivity: the app is on that room's call: {Screen.Transcript.Contains($"(publishing {linkedId}-")}");
         }
     }
 }

@@ -332,7 +332,13 @@ namespace VALMEBEX.LiveSwitch.Android
                         }
                         finally
 						{
-							camera.AddCallbackBuffer(cameraData);
+							lock (managedCondition)
+							{
+								if (camera != null)
+								{
+									camera.AddCallbackBuffer(cameraData);
+								}
+							}
 						}
                     }));
 
@@ -354,6 +360,14 @@ namespace VALMEBEX.LiveSwitch.Android
                 }
                 catch (Exception exception)
                 {
+                    if (camera != null)
+                    {
+                        lock (managedCondition)
+                        {
+                            camera.Release();
+                            camera = null;
+                        }
+                    }
                     promise.Reject(exception);
                 }
             });

@@ -18,7 +18,7 @@ namespace VALMEBEX.LiveSwitch.Android
                 byteBuffer.Rewind();
                 var argbBytes = _DataBufferPool.Take(byteBuffer.Remaining());
                 byteBuffer.Get(argbBytes.Data, argbBytes.Index, argbBytes.Length);
-                return new VideoBuffer(width, height, argbBytes, VideoFormat.Argb);
+                return new VideoBuffer(width, height, argbBytes, VideoFormat.Rgba);
             }
             throw new System.Exception("Bitmap config must be ARGB_8888.");
         }

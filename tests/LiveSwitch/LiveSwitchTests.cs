@@ -68,6 +68,9 @@ namespace Tests.LiveSwitch
             Assert.Equal(new[] { 0xFFFF0000, 0x800000FF }, new[] { (uint)bitmap.GetPixel(0, 0), (uint)bitmap.GetPixel(1, 0) });
             Assert.Same(ImageView.ScaleType.CenterCrop, sink.View.GetScaleType());
             Assert.Equal(-1, sink.View.ScaleX);
+
+            bitmap = ImageUtility.BufferToBitmap(ImageUtility.BitmapToBuffer(bitmap));
+            Assert.Equal(new[] { 0xFFFF0000, 0x800000FF }, new[] { (uint)bitmap.GetPixel(0, 0), (uint)bitmap.GetPixel(1, 0) });
         }
 
         [Fact]

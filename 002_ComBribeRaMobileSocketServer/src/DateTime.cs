@@ -137,13 +137,15 @@ namespace Com.BribeRa.Mobile.SocketServer
 
         public void Enqueue(Object item)
         {
+            bool madeNotEmpty;
             lock (this.Lock)
             {
                 this.Count = this.Queue.Count;
                 this.Queue.Enqueue(item);
+                madeNotEmpty = this.Count == 0 && this.Queue.Count > 0;
             }
 
-            if (this.OnQueueMadeNotEmpty != null && this.Count == 0 && this.Queue.Count > 0)
+            if (this.OnQueueMadeNotEmpty != null && madeNotEmpty)
             {
                 this.OnQueueMadeNotEmpty.Invoke();
             }
@@ -152,13 +154,15 @@ namespace Com.BribeRa.Mobile.SocketServer
         public Object Dequeue()
         {
             Object item;
+            bool madeEmpty;
             lock (this.Lock)
             {
                 this.Count = this.Queue.Count;
                 item = this.Queue.Dequeue();
+                madeEmpty = this.Count > 0 && this.Queue.Count == 0;
             }
 
-            if (this.OnQueueMadeEmpty != null && this.Count > 0 && this.Queue.Count == 0)
+            if (this.OnQueueMadeEmpty != null && madeEmpty)
             {
                 this.OnQueueMadeEmpty.Invoke();
             }
@@ -168,7 +172,10 @@ namespace Com.BribeRa.Mobile.SocketServer
 
         public void Clear()
         {
-            this.Queue.Clear();
+            lock (this.Lock)
+            {
+                this.Queue.Clear();
+            }
 
             if (this.OnQueueMadeEmpty != null)
             {

@@ -52,6 +52,10 @@ namespace Com.BribeRa.Mobile.SocketServer.SocketIo
         {
             if (!this.IsConnected())
             {
+                if (this.Server != null)
+                {
+                    this.Server.Disconnect();
+                }
                 var opt = new Quobject.SocketIoClientDotNet.Client.IO.Options();
                 opt.Port = port;
                 opt.ReconnectionAttempts = 5;

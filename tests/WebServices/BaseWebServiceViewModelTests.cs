@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using BribeRa.Mobile.WebServices.Models;
 using BribeRa.Mobile.WebServices.ViewModels;
+using Newtonsoft.Json;
 using Xamarin.Forms.TextScreen;
 using Xunit;
 
@@ -54,6 +56,26 @@ namespace Tests.WebServices
             Assert.False(string.IsNullOrWhiteSpace(refused.Message));
             Assert.True(expired.Timeout);
             Assert.Equal(1, timeouts);
+        }
+
+        [Fact]
+        public void DatesKeepTheirValueUnderADayFirstCultureAndTextThatIsNoDateIsRefused()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var written = JsonConvert.SerializeObject(new AuthToken { ExpirationDate = new DateTime(2026, 12, 18, 16, 10, 22) });
+
+                Assert.Contains("\"12/18/2026 4:10:22 PM\"", written);
+                Assert.Equal(new DateTime(2026, 12, 18, 16, 10, 22), JsonConvert.DeserializeObject<AuthToken>(written).ExpirationDate);
+                Assert.Equal(new DateTime(2026, 3, 4, 16, 10, 22), JsonConvert.DeserializeObject<Com.BribeRa.VideoChat.Models.Core.Member>("{\"signedUpAt\":\"3/4/2026 4:10:22 PM\"}").SignedUpTimestamp);
+                Assert.ThrowsAny<FormatException>(() => JsonConvert.DeserializeObject<AuthToken>("{\"expiresAt\":\"soon\"}"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

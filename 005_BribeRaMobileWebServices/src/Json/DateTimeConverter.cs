@@ -1,9 +1,10 @@
 /*
  * Serializes DateTime values as text in one fixed month/day/year, 12-hour pattern and reads them
- * back leniently; model classes attach it through JsonConverter attributes on their timestamp
+ * back in any shape the invariant culture parses; model classes attach it through JsonConverter attributes on their timestamp
  * properties.
  */
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -15,8 +16,7 @@ namespace BribeRa.Mobile.WebServices.Json
 	public class DateTimeConverter : DateTimeConverterBase
 	{
 	    /// <summary>
-	    /// No culture is passed, so the AM/PM marker and date separator follow the current culture;
-	    /// 14:05:09 writes as 2:05:09 PM under English settings.
+	    /// Written and read in the invariant culture, whatever the device's: 14:05:09 writes as 2:05:09 PM.
 	    /// </summary>
 	    private const string Format = "M/d/yyyy h:mm:ss tt";
 
@@ -34,7 +34,7 @@ namespace BribeRa.Mobile.WebServices.Json
 		/// </param>
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-            writer.WriteValue(((DateTime)value).ToString(Format));
+            writer.WriteValue(((DateTime)value).ToString(Format, CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>
@@ -62,10 +62,8 @@ namespace BribeRa.Mobile.WebServices.Json
 				return null;
 			}
 
-			DateTime converted;
-			// Parsing uses the current culture rather than Format, and text that fails to parse
-			// yields the current local time instead of an exception.
-			return DateTime.TryParse(reader.Value.ToString(), out converted) ? converted : DateTime.Now;
+			// Parsing uses the invariant culture rather than Format; text that fails to parse throws.
+			return DateTime.Parse(Convert.ToString(reader.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 		}
 	}
 }

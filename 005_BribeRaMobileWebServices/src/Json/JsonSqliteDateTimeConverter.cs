@@ -3,6 +3,7 @@
  * are shifted to local time.
  */
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -14,7 +15,7 @@ namespace BribeRa.Mobile.WebServices.Json
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            writer.WriteValue(((DateTime)value).ToString(Format));
+            writer.WriteValue(((DateTime)value).ToString(Format, CultureInfo.InvariantCulture));
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
@@ -24,10 +25,9 @@ namespace BribeRa.Mobile.WebServices.Json
                 return null;
             }
 
-            DateTime converted;
-            // ToLocalTime treats a parsed value of unspecified kind as UTC and shifts it; the
-            // DateTime.Now fallback is already local and stays unchanged.
-            return DateTime.TryParse(reader.Value.ToString(), out converted) ? converted.ToLocalTime() : DateTime.Now.ToLocalTime();
+            // ToLocalTime treats a parsed value of unspecified kind as UTC and shifts it; text that
+            // fails to parse throws.
+            return DateTime.Parse(Convert.ToString(reader.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture).ToLocalTime();
         }
     }
 }

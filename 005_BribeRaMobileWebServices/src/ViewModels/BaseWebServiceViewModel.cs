@@ -98,7 +98,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.GetAsync(url));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -204,7 +204,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.GetAsync(url));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -228,7 +228,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                             {
                                 //request is successful
                                 var result = JsonConvert.DeserializeObject<WebServiceResponse<List<T>>>(jsonResponse);
-                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result);
+                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result ?? new List<T>());
 
                                 AnalyticsHelper.JustLog(caller + "Count", new Dictionary<string, string>
                                     {
@@ -327,7 +327,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PostAsync(url, formArgs));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -473,7 +473,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
 
                                 //Make the request(using polly):
-                                var response = await Polly.Policy.Handle<WebException>()
+                                var response = await Polly.Policy.Handle<HttpRequestException>()
                                     .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                                     .ExecuteAsync(async () => await client.PostAsync(url, uploadContent));
                                 var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -620,7 +620,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
 
                                 //Make the request(using polly):
-                                var response = await Polly.Policy.Handle<WebException>()
+                                var response = await Polly.Policy.Handle<HttpRequestException>()
                                     .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                                     .ExecuteAsync(async () => await client.PutAsync(url, uploadContent));
                                 var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -733,7 +733,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PostAsync(url, jsonContent));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -852,7 +852,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PostAsync(url, formArgs));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -876,7 +876,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                             else
                             {
                                 var result = JsonConvert.DeserializeObject<WebServiceResponse<List<T>>>(jsonResponse);
-                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result);
+                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result ?? new List<T>());
                             }
                         }
                         else
@@ -970,7 +970,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PutAsync(url, formArgs));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -1087,7 +1087,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PutAsync(url, jsonContent));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -1196,7 +1196,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.PutAsync(url, jsonContent));
                         var jsonResponse = await response.Content.ReadAsStringAsync();
@@ -1220,7 +1220,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                             {
                                 //request is successful
                                 var result = JsonConvert.DeserializeObject<WebServiceResponse<List<T>>>(jsonResponse);
-                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result);
+                                responseWrapper.Items = new ObservableRangeCollection<T>(result.Result ?? new List<T>());
                             }
                         }
                         else
@@ -1303,7 +1303,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                         appendHeaders(client);
 
                         //Make the request(using polly):
-                        var response = await Polly.Policy.Handle<WebException>()
+                        var response = await Polly.Policy.Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await client.DeleteAsync(url));
                         var jsonResponse = await response.Content.ReadAsStringAsync();

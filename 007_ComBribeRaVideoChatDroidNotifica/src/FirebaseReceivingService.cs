@@ -141,7 +141,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 .SetCategory("call")
                 .SetLargeIcon(GetImageBitmapFromUrl(profileImage))
                 .SetSmallIcon(Resource.Drawable.ic_notification_small)
-                .SetColor(Resource.Color.colorPrimary)
+                .SetColor(AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.colorPrimary))
                 .SetDefaults((int)(NotificationDefaults.Vibrate | NotificationDefaults.Lights))
                 .SetTimeoutAfter(CallTimeoutInMillis)
                 .SetSound(defaultSoundUri)
@@ -184,7 +184,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 .SetCategory("msg")
                 .SetLargeIcon(GetImageBitmapFromUrl(profileImage))
                 .SetSmallIcon(Resource.Drawable.ic_notification_small)
-                .SetColor(Resource.Color.colorPrimary)
+                .SetColor(AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.colorPrimary))
                 .SetDefaults((int)NotificationDefaults.All)
                 .SetContentTitle(title)
                 .SetContentText(body)
@@ -223,7 +223,7 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
                 .SetPriority(NotificationCompat.PriorityMax)
                 .SetLargeIcon(GetImageBitmapFromUrl(profileImage))
                 .SetSmallIcon(Resource.Drawable.ic_notification_small)
-                .SetColor(Resource.Color.colorPrimary)
+                .SetColor(AndroidX.Core.Content.ContextCompat.GetColor(this, Resource.Color.colorPrimary))
                 .SetDefaults((int)NotificationDefaults.All)
                 .SetContentTitle(title)
                 .SetContentText(body)
@@ -253,10 +253,17 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
             {
                 if (!string.IsNullOrWhiteSpace(url))
                 {
-                    byte[] imageBytes = webClient.DownloadData(url);
-                    if (imageBytes != null && imageBytes.Length > 0)
+                    try
                     {
-                        imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                        byte[] imageBytes = webClient.DownloadData(url);
+                        if (imageBytes != null && imageBytes.Length > 0)
+                        {
+                            imageBitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+                        }
+                    }
+                    catch (WebException)
+                    {
+                        // the notification goes out without the profile picture
                     }
                 }
             }

@@ -49,7 +49,7 @@ namespace Tests.Notifications
             var callMessage = new Dictionary<string, string> { { "event", "user:call:incoming" }, { "title", "Incoming call" }, { "body", "eli is calling" }, { "callId", callId }, { "callerUsername", "eli" }, { "senderProfileImage", "" } };
 
             var (id, call) = Push(new RemoteMessage(callMessage));
-            var chat = Push(new RemoteMessage(new Dictionary<string, string> { { "event", "chatRoom:message:add" }, { "chatRoomId", "r7" }, { "senderProfileImage", "" } }, new RemoteMessage.Notification("eli", "hello"))).Value;
+            var chat = Push(new RemoteMessage(new Dictionary<string, string> { { "event", "chatRoom:message:add" }, { "chatRoomId", "r7" }, { "senderProfileImage", Backend.Url + "/no-such-picture.png" } }, new RemoteMessage.Notification("eli", "hello"))).Value;
             var friendRequest = Push(new RemoteMessage(new Dictionary<string, string> { { "event", "user:friendRequest" }, { "senderProfileImage", "" } }, new RemoteMessage.Notification("Friend request", "eli wants to be friends"))).Value;
 
             Assert.Equal(("video_calls", NotificationImportance.High, "Incoming call", "eli is calling"), (call.ChannelId, Manager.GetNotificationChannel(call.ChannelId).Importance, call.Title, call.Text));

@@ -163,36 +163,46 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     /// <summary>
-    /// The app's string resources: each id of the app's Resource class (named by its ResourceDesignerAttribute) with the value of the same name in Resources/values/*.xml beside the app.
+    /// The app's string and colour resources: each id of the app's Resource class (named by its ResourceDesignerAttribute) with the value of the same name in Resources/values/*.xml beside the app.
     /// </summary>
     public class Resources : Java.Lang.Object
     {
         internal static readonly Resources App = new Resources();
 
-        private readonly Lazy<Dictionary<int, string>> strings = new Lazy<Dictionary<int, string>>(LoadStrings);
+        private readonly Lazy<Dictionary<int, string>> strings = new Lazy<Dictionary<int, string>>(() => LoadValues("string", "String"));
+        private readonly Lazy<Dictionary<int, string>> colors = new Lazy<Dictionary<int, string>>(() => LoadValues("color", "Color"));
 
         public string GetString(int id)
         {
             return strings.Value[id];
         }
 
-        private static Dictionary<int, string> LoadStrings()
+        /// <summary>
+        /// The colour as ARGB: #RRGGBB is opaque.
+        /// </summary>
+        public int GetColor(int id)
+        {
+            var hex = colors.Value[id].TrimStart('#');
+            return unchecked((int)(Convert.ToUInt32(hex, 16) | (hex.Length == 6 ? 0xFF000000 : 0)));
+        }
+
+        private static Dictionary<int, string> LoadValues(string name, string type)
         {
             var values = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "values"), "*.xml")
-                .SelectMany(file => XDocument.Load(file).Root.Elements("string"))
+                .SelectMany(file => XDocument.Load(file).Root.Elements(name))
                 .ToDictionary(element => element.Attribute("name").Value, element => element.Value);
-            var strings = new Dictionary<int, string>();
+            var resources = new Dictionary<int, string>();
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 foreach (Runtime.ResourceDesignerAttribute designer in assembly.GetCustomAttributes(typeof(Runtime.ResourceDesignerAttribute), false))
                 {
-                    foreach (var field in assembly.GetType(designer.FullName).GetNestedType("String").GetFields())
+                    foreach (var field in assembly.GetType(designer.FullName).GetNestedType(type).GetFields())
                     {
-                        strings[(int)field.GetValue(null)] = values[field.Name];
+                        resources[(int)field.GetValue(null)] = values[field.Name];
                     }
                 }
             }
-            return strings;
+            return resources;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for androidx.core.app: the compat notification builder and its actions, and the compat notification manager posting to the device's.
+// Stand-in for androidx.core.app and androidx.core.content: the compat notification builder and its actions, the compat notification manager posting to the device's, and the compat colour lookup.
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
@@ -176,6 +176,17 @@ namespace AndroidX.Core.App
         public void Cancel(int id)
         {
             manager.Cancel(id);
+        }
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        public static int GetColor(Context context, int id)
+        {
+            return context.Resources.GetColor(id);
         }
     }
 }

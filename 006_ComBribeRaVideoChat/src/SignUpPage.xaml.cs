@@ -120,7 +120,7 @@ namespace Com.BribeRa.VideoChat
 
         void validate()
         {
-            var validPassword = Password.Text?.Trim().Length > 0;
+            var validPassword = Password.Text?.Trim().Length >= 8;
             var isPasswordMatching = Equals(Password.Text?.Trim(), ConfirmPassword.Text?.Trim());
 
             SignUpButton.IsEnabled = (!string.IsNullOrWhiteSpace(Username.Text) && !string.IsNullOrWhiteSpace(Email.Text) && EmailValidator.IsValid) && validPassword && isPasswordMatching;

@@ -43,6 +43,22 @@ namespace Tests.App
         }
 
         [Fact]
+        public void AnAnsweredCallTheRoomRefusesEndsWithTheScreenAndLinksRestored()
+        {
+            using var caller = new Peer("cal");
+            var callee = LogIn("cee");
+            var call = Ring(caller, callee);
+            caller.Send("call:" + call["id"], "call:members:ban", new JObject { { "userId", callee } });
+            caller.Receive("call:members:ban");
+
+            Screen.WaitFor(caller.Name + " is calling you");
+            AppScreen.Do("tap Answer");
+
+            Assert.True(Backend.Until(() => Screen.Transcript.Substring(Screen.Transcript.LastIndexOf("> tap Answer")).Contains("(navigation bar back)")), Screen.Render());
+            Assert.False(Com.BribeRa.VideoChat.VideoChatApp.ChatActive);
+        }
+
+        [Fact]
         public void CallingAFriendFromTheFriendsTabRingsThemAndTheirStreamEndsTheCalling()
         {
             using var friend = new Peer("fri");

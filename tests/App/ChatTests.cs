@@ -68,6 +68,7 @@ namespace Tests.App
             AppScreen.Do("back");
             AppScreen.Do("tap ic_add_white_24dp");
             AppScreen.Do("tap " + bob.Name);
+            AppScreen.Do("type Search " + bob.Name);
             AppScreen.Do("tap Done");
             Screen.WaitFor("== B " + bob.Name + " ==");
 

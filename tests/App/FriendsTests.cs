@@ -109,7 +109,7 @@ namespace Tests.App
             Backend.Call(HttpMethod.Post, "/integrations/bribera", token, ("accountNumber", "1001"), ("password", "member1"));
             var pia = Befriend("pia", token);
             var ola = Befriend("ola", token);
-            Backend.Call(HttpMethod.Put, "/user", pia.Token, ("username", pia.Name), ("phone", "555 0101"), ("website", "https://pia.example"));
+            Backend.Call(HttpMethod.Put, "/user", pia.Token, ("username", pia.Name), ("phone", "555 0101"), ("website", "pia.example"));
             AppScreen.Start(AppScreen.NewAppData());
             AppScreen.LogIn(me);
             Screen.WaitFor(ola.Name);
@@ -132,10 +132,10 @@ namespace Tests.App
                 AppScreen.Do("tap 555 0101");
                 AppScreen.Do("tap OK");
                 AppScreen.Do("tap " + pia.Name + "@mail.example");
-                AppScreen.Do("tap https://pia.example");
+                AppScreen.Do("tap pia.example");
                 Assert.Contains("Call 555 0101 (" + pia.Name + ")", said.ToString());
                 Assert.Contains("E-mail to " + pia.Name + "@mail.example", said.ToString());
-                Assert.Contains("open https://pia.example", Screen.Transcript);
+                Assert.Contains("open http://pia.example", Screen.Transcript);
 
                 AppScreen.Do("tap Chat");
                 Screen.WaitFor("Type a message");

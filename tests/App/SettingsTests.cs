@@ -56,5 +56,32 @@ namespace Tests.App
             Screen.WaitGone("Link your member account");
             Assert.True((bool)Backend.Call(HttpMethod.Get, "/user", token)["isAssociate"]);
         }
+
+        [Fact]
+        public void OfTheCallsTappedBeforeTheAccountIsLinkedOnlyTheLastIsMade()
+        {
+            var name = AppScreen.NewName("kim");
+            var (id, token) = Backend.SignUp(name);
+            using var friend = new Peer("fri");
+            var request = Backend.Call(HttpMethod.Post, "/user/friends/requests", friend.Token, ("requesteeId", id.ToString()));
+            Backend.Call(HttpMethod.Put, "/user/friends/requests/" + request["id"], token);
+            AppScreen.Start(AppScreen.NewAppData());
+            AppScreen.LogIn(name);
+            Screen.WaitFor(friend.Name);
+
+            // The friends list is loaded again in the background after the first showing: tap (once) when the row stands.
+            var tapped = false;
+            Assert.True(Backend.Until(() => tapped = tapped || Screen.Do("tap ic_videocam_white_24dp") == ""));
+            Screen.WaitFor("Link your member account");
+            AppScreen.Do("tap ic_call_black_24dp");
+            AppScreen.Do("type MemberId 1234");
+            AppScreen.Do("type MemberPassword member-secret");
+            AppScreen.Do("tap Link");
+
+            Assert.Equal("AO", (string)friend.Receive("user:call:incoming")["payload"]["call"]["type"]);
+            Screen.WaitFor("Calling");
+            System.Threading.Thread.Sleep(1000);
+            Assert.Single(Backend.Call(HttpMethod.Get, "/user/call-history", token));
+        }
     }
 }

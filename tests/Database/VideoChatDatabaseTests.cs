@@ -28,6 +28,8 @@ namespace Tests.Database
             database.SetFriendFavorite(2, true);
             database.SaveChatRooms(rooms);
             database.SaveMessages("r1", messages);
+            messages[0].ShowProfileName = messages[0].ShowTimestamp = true;
+            database.UpdateMessageProfileVisibility(messages[0]);
             database.ArchiveChatRoom("r1", true);
             database.SaveCallHistory(calls);
 
@@ -38,7 +40,7 @@ namespace Tests.Database
             Assert.Equal(new[] { "ann", "bob" }, room.Participants.Select(p => p.Username).OrderBy(n => n));
             Assert.Equal("r1", database.RetrieveDirectMessageChatRoomId(2));
             var message = database.RetrieveChatRoom("r1").Messages.Single();
-            Assert.Equal(("hello", 2, "Bob"), (message.Text, message.UserId, message.SenderName));
+            Assert.Equal(("hello", 2, "Bob", true, true), (message.Text, message.UserId, message.SenderName, message.ShowProfileName, message.ShowTimestamp));
             Assert.Equal(new[] { 4, 3 }, database.RetrieveCallHistory(10, 0).Select(c => c.Id));
         }
     }

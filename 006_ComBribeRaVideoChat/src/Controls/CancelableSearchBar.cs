@@ -16,6 +16,11 @@ namespace Com.BribeRa.VideoChat.Controls
                 FocusAction?.Invoke(e.IsFocused);
             };
 
+            Unfocused += (object sender, FocusEventArgs e) =>
+            {
+                FocusAction?.Invoke(e.IsFocused);
+            };
+
             TextChanged += (object sender, TextChangedEventArgs e) =>
             {
                 if (string.IsNullOrEmpty(e.NewTextValue))

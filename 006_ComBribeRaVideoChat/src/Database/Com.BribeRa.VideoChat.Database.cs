@@ -695,7 +695,7 @@ namespace Com.BribeRa.VideoChat.Database
                 lock (locker)
                 {
 
-                    var result = connection.Execute("UPDATE ChatRoomMessages SET ShowProfileName = ?, ShowTimestamp = ? WHERE ChatRoomId = ? and Id = ? and FileUrl = ?", message.ShowProfileName, message.ShowTimestamp, message.ChatRoomId, message.Id, message.FileUrl);
+                    var result = connection.Execute("UPDATE ChatRoomMessages SET ShowProfileName = ?, ShowTimestamp = ? WHERE ChatRoomId = ? and Id = ? and FileUrl IS ?", message.ShowProfileName, message.ShowTimestamp, message.ChatRoomId, message.Id, message.FileUrl);
 
                     AnalyticsHelper.JustLog("Result: " + result.ToString());
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -10,7 +11,7 @@ namespace Com.BribeRa.VideoChat.Json
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            writer.WriteValue(((DateTime)value).ToString(Format));
+            writer.WriteValue(((DateTime)value).ToString(Format, CultureInfo.InvariantCulture));
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
@@ -20,7 +21,7 @@ namespace Com.BribeRa.VideoChat.Json
                 return null;
             }
 
-            return DateTime.TryParse(reader.Value.ToString(), out DateTime result) ? result : DateTime.Now;
+            return DateTime.Parse(Convert.ToString(reader.Value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
     }
 }

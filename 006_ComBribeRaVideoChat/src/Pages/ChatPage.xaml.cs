@@ -40,6 +40,8 @@ namespace Com.BribeRa.VideoChat.Pages
         private List<string> attachments = new List<string> ();
         private string direction;
         private int PreviousItemId = -1;
+        private System.Collections.Specialized.NotifyCollectionChangedEventHandler messagesChanged;
+        private LeaveChatHandler leaveChat;
 
         public ChatPage (UserFriend friend)
         {
@@ -50,11 +52,14 @@ namespace Com.BribeRa.VideoChat.Pages
             setPlatformSpecifics ();
 
             ViewModel = ChatRoomsPageViewModel.ChatViewModel;
-            ViewModel.ConversationCreated += () =>
+            NewConversationCreatedHandler conversationCreated = null;
+            conversationCreated = () =>
             {
+                ViewModel.ConversationCreated -= conversationCreated;
                 BindingContext = ViewModel;
                 init ();
             };
+            ViewModel.ConversationCreated += conversationCreated;
             ViewModel.ChatWithContact (friend);
 
             BindingContext = ViewModel;
@@ -129,6 +134,10 @@ namespace Com.BribeRa.VideoChat.Pages
             MessagingCenter.Subscribe<ChatRoomsPageViewModel, string> (this, "remove.from.chatroom", removeFromChatRoom);
             MessagingCenter.Subscribe<ChatRoomsPageViewModel, string> (this, "chatroom.deleted", chatRoomDeleted);
             MessagingCenter.Subscribe<ChatRoomsPageViewModel, string> (this, "chatroom.participants.update", chatRoomParticipantsUpdated);
+            ViewModel.Messages.CollectionChanged -= messagesChanged;
+            ViewModel.Messages.CollectionChanged += messagesChanged;
+            ViewModel.LeaveChat -= leaveChat;
+            ViewModel.LeaveChat += leaveChat;
 
             scrollToBottom ();
             ViewModel.UsingPhotoPicker = false;
@@ -143,6 +152,8 @@ namespace Com.BribeRa.VideoChat.Pages
             MessagingCenter.Unsubscribe<ChatRoomsPageViewModel, string> (this, "remove.from.chatroom");
             MessagingCenter.Unsubscribe<ChatRoomsPageViewModel, string> (this, "chatroom.deleted");
             MessagingCenter.Unsubscribe<ChatRoomsPageViewModel, string> (this, "chatroom.participants.update");
+            ViewModel.Messages.CollectionChanged -= messagesChanged;
+            ViewModel.LeaveChat -= leaveChat;
         }
 
         protected override bool OnBackButtonPressed ()
@@ -188,7 +199,7 @@ namespace Com.BribeRa.VideoChat.Pages
                 ImageSend.Opacity = enabled ? 1.0 : 0.2;
             };
 
-            ViewModel.Messages.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) =>
+            messagesChanged = (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) =>
             {
                 Device.BeginInvokeOnMainThread (() =>
                 {
@@ -204,6 +215,7 @@ namespace Com.BribeRa.VideoChat.Pages
                     }
                 });
             };
+            ViewModel.Messages.CollectionChanged += messagesChanged;
 
             EntryMessage.Completed += (object sender, EventArgs e) =>
             {
@@ -215,7 +227,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
             NavigationPage.SetBackButtonTitle (this, "");
 
-            ViewModel.LeaveChat += (string message) =>
+            leaveChat = (string message) =>
             {
                 Device.BeginInvokeOnMainThread (async () =>
                 {
@@ -223,6 +235,7 @@ namespace Com.BribeRa.VideoChat.Pages
                     await Navigation.PopAsync ();
                 });
             };
+            ViewModel.LeaveChat += leaveChat;
         }
 
         private void setupToolbarItems()

@@ -109,7 +109,8 @@ namespace Com.BribeRa.VideoChat.Pages
 
         void OnWebsiteTapped(object sender, EventArgs args)
         {
-            Device.OpenUri(new Uri(ViewModel.Friend.Website));
+            var website = ViewModel.Friend.Website;
+            Device.OpenUri(new Uri(website.Contains("://") ? website : "http://" + website));
         }
 
         void OnFacebookTapped(object sender, EventArgs args)

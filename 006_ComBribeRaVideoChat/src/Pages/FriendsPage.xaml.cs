@@ -76,10 +76,10 @@ namespace Com.BribeRa.VideoChat.Pages
 
         async void buildPendingFriendRequests()
         {
+            await ViewModel.LoadFriendRequests();
+
             FriendRequestLayouts = new Dictionary<int, StackLayout>();
             SentFriendsContainer.Children.Clear();
-
-            await ViewModel.LoadFriendRequests();
 
             foreach (var each in ViewModel.PendingFriendRequests)
             {

@@ -138,7 +138,7 @@ namespace Com.BribeRa.VideoChat.Pages
                 
                 try
                 {
-                    Stream stream = await CropView.GetImageAsJpegAsync(90, 512, 512);
+                    using Stream stream = await CropView.GetImageAsJpegAsync(90, 512, 512);
                     newPath = buildNewPath(Path);
 
                     using (MemoryStream Ms = new MemoryStream())
@@ -148,6 +148,7 @@ namespace Com.BribeRa.VideoChat.Pages
                         using (FileStream file = new FileStream(newPath, FileMode.Create))
                             Ms.WriteTo(file);
                     }
+                    CroppedImagePath(this, new CroppedImageEventArgs { Path = newPath });
 
                     //Delete the old path after caching the file
                     File.Delete(Path);
@@ -158,7 +159,6 @@ namespace Com.BribeRa.VideoChat.Pages
                     VideoChatApp.Error(AppResources.CropImageTitle);
                 }
 
-                CroppedImagePath(this, new CroppedImageEventArgs { Path = newPath });
                 await Navigation.PopAsync();
             }
         }

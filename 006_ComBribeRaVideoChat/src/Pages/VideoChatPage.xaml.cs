@@ -125,8 +125,7 @@ namespace Com.BribeRa.VideoChat.Pages
         private async void InitCall() 
         {
             initialized = true;
-            await setupLocalStream();
-            if(ViewModel.DirectCall)
+            if(await setupLocalStream() && ViewModel.DirectCall)
             {
 				ConnectionTimer = new Timer(_ => TimerCallback(), null, CallTimeoutInMillis, -1);
                 ViewModel.RefreshRoomMembers();
@@ -135,7 +134,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
 		private void TimerCallback()
 		{
-			ConnectionTimer.Change(-1, -1);
+			ConnectionTimer?.Change(-1, -1);
 			if (ViewModel.ShowCalling)
 			{
 				Device.BeginInvokeOnMainThread(() => {
@@ -306,7 +305,7 @@ namespace Com.BribeRa.VideoChat.Pages
             }
         }
 
-        private async Task setupLocalStream()
+        private async Task<bool> setupLocalStream()
         {
             var result = await ViewModel.GetOpenTokToken();
 
@@ -326,8 +325,15 @@ namespace Com.BribeRa.VideoChat.Pages
             }
             else
             {
+                VideoChatApp.ChatActive = false;
+                unsubscribe();
+
+                SetHasNavigationBar(this, true);
+                RestoreStatusBar();
+                DependencyService.Get<IWindowFlagsService>()?.RestoreNavigation();
                 await Navigation.PopAsync();
             }
+            return result;
         }
 
         void OnSwitchCameraDoubleTapped(object sender, EventArgs args)
@@ -383,6 +389,7 @@ namespace Com.BribeRa.VideoChat.Pages
             MessagingCenter.Unsubscribe<IOpenTokService, string>(this, "add.stream");
             MessagingCenter.Unsubscribe<IOpenTokService, string>(this, "remove.stream");
             MessagingCenter.Unsubscribe<VideoChatPageViewModel>(ControlView, "remove.from.video.chat");
+            MessagingCenter.Unsubscribe<IOpenTokService>(this, "callkit.call.ended");
             ViewModel.UnscubscribeToCall();
         }
     }

@@ -110,7 +110,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 ListResponse<VideoChatUser> result = await GetList<VideoChatUser>(url, "LoadUsers");
                 if (!result.IsError)
                 {
-                    UserList = null;
+                    UserList = new ObservableRangeCollection<VideoChatUser>();
                     if (result.Items.Count > 0)
                     {
                         List<VideoChatUser> filteredUsers = result.Items.OrderBy(x => x.DisplayName).ToList();

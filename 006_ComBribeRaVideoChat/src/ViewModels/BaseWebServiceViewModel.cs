@@ -113,7 +113,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     using (var reader = new JsonTextReader(sr))
                     {
                         var list = SharedSerializer.Deserialize<WebServiceResponse<List<T>>>(reader);
-                        responseWrapper.Items = new ObservableRangeCollection<T>(list.Result);
+                        responseWrapper.Items = new ObservableRangeCollection<T>(list.Result ?? new List<T>());
                     }
                 }
             }
@@ -132,7 +132,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.GetAsync(url));
                     Log(async () =>
@@ -199,7 +199,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.GetAsync(url));
                     Log(async () =>
@@ -267,7 +267,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.GetAsync(url));
                     var content = await response.Content.ReadAsStringAsync();
@@ -358,7 +358,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PostAsync(url, formArgs));
                     Log(async () =>
@@ -453,7 +453,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                             }
 
                             var response = await Policy
-                            .Handle<WebException>()
+                            .Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await SharedFileClient.PostAsync(url, uploadContent));
                             Log(async () =>
@@ -551,7 +551,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                             }
 
                             var response = await Policy
-                            .Handle<WebException>()
+                            .Handle<HttpRequestException>()
                             .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                             .ExecuteAsync(async () => await SharedFileClient.PutAsync(url, uploadContent));
                             Log(async () =>
@@ -624,7 +624,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     var jsonContent = new StringContent(contentArg.ToJsonContent(), Encoding.UTF8, "application/json");
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PostAsync(url, jsonContent));
                     Log(async () =>
@@ -701,7 +701,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PostAsync(url, formArgs));
                     Log(async () =>
@@ -794,7 +794,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PutAsync(url, formArgs));
                     Log(async () =>
@@ -871,7 +871,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     var jsonContent = new StringContent(contentArg.ToJsonContent(), Encoding.UTF8, "application/json");
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PutAsync(url, jsonContent));
                     Log(async () =>
@@ -934,6 +934,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 var dict = new Dictionary<string, string>();
                 dict.Add("URL", url);
                 dict.Add("Content", contentArg.ToJsonContent());
+                AnalyticsHelper.JustLog(caller, dict);
             });
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
@@ -943,7 +944,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     var jsonContent = new StringContent(contentArg.ToJsonContent(), Encoding.UTF8, "application/json");
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.PutAsync(url, jsonContent));
                     Log(async () =>
@@ -1024,7 +1025,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 {
                     appendAuthHeader(SharedClient);
                     var response = await Policy
-                          .Handle<WebException>()
+                          .Handle<HttpRequestException>()
                           .WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)))
                           .ExecuteAsync(async () => await SharedClient.DeleteAsync(url));
                     Log(async () =>

@@ -17,7 +17,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
         private ChatRoom ChatRoom { get; set; }
 
         private int count = 0;
-        public int SelectedCount { get { return count; } set { count = value; OnPropertyChanged("ShowChatRoomName"); } }
+        public int SelectedCount { get { return count; } set { count = value; OnPropertyChanged("ShowChatRoomName"); OnPropertyChanged(); OnPropertyChanged("AllowStartConversation"); } }
 
         public string Name { get { return ChatRoom.Name; } set { ChatRoom.Name = value; } }
 
@@ -31,6 +31,9 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public bool ShowChatRoomName { get { return NewConversation && SelectedCount > 1; } }
 
         public List<WrappedSelection<VideoChatUser>> ContactList { get; set; } = new List<WrappedSelection<VideoChatUser>>();
+
+        // Every contact shown so far, so a filter keeps what was chosen.
+        private readonly Dictionary<int, WrappedSelection<VideoChatUser>> contacts = new Dictionary<int, WrappedSelection<VideoChatUser>>();
         public ChatAddPeoplePageViewModel(ChatRoom conversation = null)
         {
             ChatRoom = conversation == null ? new ChatRoom() : conversation;
@@ -48,18 +51,27 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     friends.Remove(participant);
                 }
             }
-            ContactList = friends.Select(item => new WrappedSelection<VideoChatUser> { Item = item, IsSelected = false }).ToList();
+            ContactList = friends.Select(wrap).ToList();
             OnPropertyChanged("ContactList");
+        }
+
+        private WrappedSelection<VideoChatUser> wrap(VideoChatUser item)
+        {
+            if (!contacts.TryGetValue(item.Id, out var contact))
+            {
+                contacts[item.Id] = contact = new WrappedSelection<VideoChatUser> { Item = item, IsSelected = false };
+            }
+            return contact;
         }
 
         private List<VideoChatUser> getSelection()
         {
-            return ContactList.Where(item => item.IsSelected).Select(wrappedItem => wrappedItem.Item).ToList();
+            return contacts.Values.Where(item => item.IsSelected).Select(wrappedItem => wrappedItem.Item).ToList();
         }
 
         private List<int> getSelectedIds()
         {
-            return ContactList.Where(item => item.IsSelected)
+            return contacts.Values.Where(item => item.IsSelected)
                 .Select(wrappedItem => wrappedItem.Item).Select(x => x.Id).ToList();
         }
 
@@ -147,7 +159,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 }
             }
             ContactList.Clear();
-            ContactList = friends.Select(item => new WrappedSelection<VideoChatUser> { Item = item, IsSelected = false }).ToList();
+            ContactList = friends.Select(wrap).ToList();
             OnPropertyChanged("ContactList");
 
         }

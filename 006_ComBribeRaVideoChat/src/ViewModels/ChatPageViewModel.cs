@@ -122,11 +122,11 @@ namespace Com.BribeRa.VideoChat.ViewModels
             List<Models.MessageAttachment> responses = new List<Models.MessageAttachment>();
             foreach (string filePath in attachments)
             {
-                using (var fileStream = System.IO.File.Open(filePath, System.IO.FileMode.Open))
+                using (var fileStream = System.IO.File.OpenRead(filePath))
                 {
                     var response = await PostFile<Models.MessageAttachment>(
                         string.Format(WebServices.PostChatRoomAttachments, ChatRoom.Id), filePath, fileStream,
-                        "image/png");
+                        ".png".Equals(System.IO.Path.GetExtension(filePath), StringComparison.OrdinalIgnoreCase) ? "image/png" : "image/jpeg");
                     if (!response.IsError)
                         responses.Add(response);
                 }
@@ -152,12 +152,15 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
         public async System.Threading.Tasks.Task ArchiveConversation()
         {
-            // Archive in Db
-            Database.ArchiveChatRoom(ChatRoom.Id, true);
-
             var request = await Put<WebServiceError>(
                 string.Format(WebServices.PutChatRoomArchive, ChatRoom.Id),
                 new KeyValuePair<string, string>[0]);
+
+            if (request.IsError)
+                VideoChatApp.Error(request.Message);
+            else
+                // Archive in Db
+                Database.ArchiveChatRoom(ChatRoom.Id, true);
         }
 
         public void DeleteRoom(string chatRoomId)

@@ -103,7 +103,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             if (firstLoad && hasFriends)
             {
                 firstLoad = false;
-                _ = Task.Run(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     await LoadFriends(true);
                 });
@@ -334,7 +334,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 case "user:online-status":
                     var responseData = ((JObject) args.Response.GetResponse()).ToObject<OnlineStatusChangeEvent>();
                     Database.UpdateFriendOnlineStatus(responseData.Data.UserId, responseData.Data.Status);
-                    FilterFriends();
+                    Device.BeginInvokeOnMainThread(FilterFriends);
                     break;
                 
                 case "user:friendRequest":

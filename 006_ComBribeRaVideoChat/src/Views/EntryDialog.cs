@@ -18,13 +18,14 @@ namespace Com.BribeRa.VideoChat.Views
 
         /// <summary>
         /// Each property-changed callback below copies the new value onto the matching LabelText or
-        /// EntryText setting. Callbacks fire only when a value changes, not for the defaults.
+        /// EntryText setting. Callbacks fire only when a value changes, not for the defaults, so the
+        /// constructor copies the default length limit itself.
         /// </summary>
         public static readonly BindableProperty DialogTextProperty = BindableProperty.Create("DialogText", typeof(string), typeof(EntryDialog), "", propertyChanged: OnDialogTextChanged);
         public static readonly BindableProperty PlaceholderTextProperty = BindableProperty.Create("PlaceholderText", typeof(string), typeof(EntryDialog), "", propertyChanged: OnPlaceholderTextChanged);
         public static readonly BindableProperty PasswordProperty = BindableProperty.Create("IsPassword", typeof(bool), typeof(EntryDialog), false, propertyChanged: OnIsPasswordChanged);
         public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create("MaxLength", typeof(int), typeof(EntryDialog), 25, propertyChanged: OnMaxLengthChanged);
-        public static readonly BindableProperty AllowEmptyTextProperty = BindableProperty.Create("AllowEmptyText", typeof(bool), typeof(CustomDialog), false);
+        public static readonly BindableProperty AllowEmptyTextProperty = BindableProperty.Create("AllowEmptyText", typeof(bool), typeof(CustomDialog), false, propertyChanged: OnAllowEmptyTextChanged);
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(CustomDialog), Keyboard.Text, propertyChanged: OnKeyboardChanged);
 
         public int MaxLength
@@ -104,6 +105,7 @@ namespace Com.BribeRa.VideoChat.Views
 
             EntryText = new Entry();
             EntryText.Keyboard = Keyboard;
+            EntryText.MaxLength = MaxLength;
             EntryText.TextChanged += (sender, e) =>
             {
                 // Whitespace-only input counts as empty: "  " trims to length 0 and disables the
@@ -116,7 +118,7 @@ namespace Com.BribeRa.VideoChat.Views
             body.Children.Add(EntryText);
             DialogContent = body;
             // Sets the positive button's starting state before any text has been typed.
-            TogglePositiveButton(!String.IsNullOrWhiteSpace(DialogText));
+            TogglePositiveButton(AllowEmptyText || !String.IsNullOrWhiteSpace(EntryText.Text));
         }
 
         private static void OnDialogTextChanged(BindableObject bindable, object oldValue, object newValue)
@@ -144,6 +146,12 @@ namespace Com.BribeRa.VideoChat.Views
             // the entry's own MaxLength is set.
             dialog.EntryText.Behaviors.Clear();
             dialog.EntryText.MaxLength = (int)newValue;
+        }
+
+        private static void OnAllowEmptyTextChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            EntryDialog dialog = (EntryDialog)bindable;
+            dialog.TogglePositiveButton((bool)newValue || !String.IsNullOrWhiteSpace(dialog.EntryText.Text));
         }
 
         private static void OnKeyboardChanged(BindableObject bindable, object oldValue, object newValue)

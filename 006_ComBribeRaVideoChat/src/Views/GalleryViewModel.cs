@@ -24,7 +24,7 @@ namespace Com.BribeRa.VideoChat.Views
         }
 
         public bool EmptyList {
-            get => !IsLoading && Attachments.Count == 0;
+            get => !IsLoading && (Attachments?.Count ?? 0) == 0;
         }
 
         public bool NotEmptyList {

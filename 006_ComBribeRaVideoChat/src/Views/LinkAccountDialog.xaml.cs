@@ -9,7 +9,16 @@ namespace Com.BribeRa.VideoChat.Views
     public partial class LinkAccountDialog: ContentView
     {
         LinkAccountDialogViewModel ViewModel;
-        public event EventHandler LinkSuccess;
+        EventHandler linkSuccess;
+
+        /// <summary>
+        /// What waits for the link: one action, so a later one takes the place of an earlier one.
+        /// </summary>
+        public event EventHandler LinkSuccess
+        {
+            add { linkSuccess = value; }
+            remove { linkSuccess -= value; }
+        }
 
         public LinkAccountDialog()
         {
@@ -34,7 +43,7 @@ namespace Com.BribeRa.VideoChat.Views
         {
             IsVisible = false;
             MemberId.Text = MemberPassword.Text = "";
-            LinkSuccess = null;
+            linkSuccess = null;
         }
 
         async void OnLinkAccount(object sender, EventArgs args)
@@ -44,8 +53,8 @@ namespace Com.BribeRa.VideoChat.Views
             if (result)
             {
                 MemberId.Text = MemberPassword.Text = "";
-                LinkSuccess?.Invoke(this, new EventArgs());
-                LinkSuccess = null;
+                linkSuccess?.Invoke(this, new EventArgs());
+                linkSuccess = null;
                 IsVisible = false;
             }
         }

@@ -1,7 +1,8 @@
 /*
  * Keeps the usual add and remove notices and also re-raises any property change of an element as a
  * Replace notice for that element, so bound lists refresh when an item changes. The collection
- * subscribes to its own CollectionChanged to hook added items and unhook removed ones.
+ * subscribes to its own CollectionChanged to hook added items and unhook removed ones; Clear, whose
+ * notice names no items, unhooks them itself.
  */
 using System;
 using System.Collections.Generic;
@@ -46,6 +47,13 @@ namespace Com.BribeRa.VideoChat.Models.Core
 				foreach (Object item in e.OldItems)
 					((INotifyPropertyChanged)item).PropertyChanged -= ItemPropertyChanged;
 			}
+		}
+
+		protected override void ClearItems()
+		{
+			foreach (T item in this)
+				item.PropertyChanged -= ItemPropertyChanged;
+			base.ClearItems();
 		}
 
 		private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)

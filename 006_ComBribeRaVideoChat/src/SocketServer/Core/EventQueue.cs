@@ -19,12 +19,14 @@ namespace Com.BribeRa.VideoChat.SocketServer.Core
 
         public void Enqueue(object item)
         {
+            bool madeNotEmpty;
             lock (Lock)
             {
                 this.Count = this.Queue.Count;
                 this.Queue.Enqueue(item);
+                madeNotEmpty = this.Count == 0 && this.Queue.Count > 0;
             }
-            if (this.OnQueueMadeNotEmpty != null && this.Count == 0 && this.Queue.Count > 0)
+            if (this.OnQueueMadeNotEmpty != null && madeNotEmpty)
             {
                 this.OnQueueMadeNotEmpty();
             }
@@ -33,12 +35,14 @@ namespace Com.BribeRa.VideoChat.SocketServer.Core
         public object Dequeue()
         {
             object item;
+            bool madeEmpty;
             lock (Lock)
             {
                 this.Count = this.Queue.Count;
                 item = this.Queue.Dequeue();
+                madeEmpty = this.Count > 0 && this.Queue.Count == 0;
             }
-            if (OnQueueMadeEmpty != null && this.Count > 0 && this.Queue.Count == 0)
+            if (OnQueueMadeEmpty != null && madeEmpty)
             {
                 this.OnQueueMadeEmpty();
             }
@@ -55,7 +59,10 @@ namespace Com.BribeRa.VideoChat.SocketServer.Core
 
         public void Clear()
         {
-            this.Queue.Clear();
+            lock (Lock)
+            {
+                this.Queue.Clear();
+            }
             if (OnQueueMadeEmpty != null)
             {
                 this.OnQueueMadeEmpty();

@@ -23,6 +23,7 @@ namespace Com.BribeRa.VideoChat.SocketServer.Core
         {
             if (!this.IsConnected())
             {
+                this.Server?.Disconnect();
                 IO.Options options = new IO.Options()
                 {
                     Port = port,

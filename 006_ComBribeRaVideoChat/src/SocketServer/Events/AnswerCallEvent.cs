@@ -16,6 +16,11 @@ namespace Com.BribeRa.VideoChat.SocketServer.Events
 
         [JsonProperty("payload")]
         public AnswerCallWrapper Data;
+
+        public override void AppendToJObject(JObject obj)
+        {
+            obj.Add("payload", Data.ToJObject());
+        }
     }
 
     public class AnswerCallWrapper

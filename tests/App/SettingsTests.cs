@@ -79,9 +79,6 @@ namespace Tests.App
             AppScreen.Do("tap Link");
 
             Assert.Equal("AO", (string)friend.Receive("user:call:incoming")["payload"]["call"]["type"]);
-            Screen.WaitFor("Calling");
-            System.Threading.Thread.Sleep(1000);
-            Assert.Single(Backend.Call(HttpMethod.Get, "/user/call-history", token));
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Serializes DateTime values as text in one fixed month/day/year, 12-hour pattern and reads them
- * back in any shape the invariant culture parses; model classes attach it through JsonConverter attributes on their timestamp
- * properties.
+ * back in any shape the invariant culture parses; model classes attach it through JsonConverter
+ * attributes on their timestamp properties.
  */
 using System;
 using System.Globalization;

@@ -34,6 +34,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
         // Every contact shown so far, so a filter keeps what was chosen.
         private readonly Dictionary<int, WrappedSelection<VideoChatUser>> contacts = new Dictionary<int, WrappedSelection<VideoChatUser>>();
+
         public ChatAddPeoplePageViewModel(ChatRoom conversation = null)
         {
             ChatRoom = conversation == null ? new ChatRoom() : conversation;

@@ -156,10 +156,10 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 string.Format(WebServices.PutChatRoomArchive, ChatRoom.Id),
                 new KeyValuePair<string, string>[0]);
 
+            // Archive in Db once the server has
             if (request.IsError)
                 VideoChatApp.Error(request.Message);
             else
-                // Archive in Db
                 Database.ArchiveChatRoom(ChatRoom.Id, true);
         }
 

@@ -306,7 +306,7 @@ namespace VALMEBEX.LiveSwitch.Android
                             unsafe
                             {
                                 var cameraDataPointer = Java.Interop.JniEnvironment.Arrays.GetByteArrayElements(cameraData, &isCameraDataCopy);
-                                IntPtr cameraDataIntPtr = new IntPtr((void*)cameraDataPointer);
+                                IntPtr cameraDataIntPtr = new IntPtr(cameraDataPointer);
                                 var dataBuffer = _DataBufferPool.Take(Java.Interop.JniEnvironment.Arrays.GetArrayLength(cameraData));
                                 Marshal.Copy(cameraDataIntPtr, dataBuffer.Data, dataBuffer.Index, dataBuffer.Length);
                                 Java.Interop.JniEnvironment.Arrays.ReleaseByteArrayElements(cameraData, cameraDataPointer, Java.Interop.JniReleaseArrayElementsMode.Abort);

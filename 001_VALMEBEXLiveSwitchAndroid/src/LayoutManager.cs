@@ -149,7 +149,7 @@ namespace VALMEBEX.LiveSwitch.Android
                     var viewTreeObserver = container.ViewTreeObserver;
                     try
                     {
-                        if ((int)Build.VERSION.SdkInt < 16)
+                        if (Build.VERSION.SdkInt < BuildVersionCodes.JellyBean)
                         {
                             viewTreeObserver.RemoveGlobalOnLayoutListener(sender);
                         }

@@ -8,6 +8,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        JellyBean = 16,
         O = 26,
         Q = 29
     }

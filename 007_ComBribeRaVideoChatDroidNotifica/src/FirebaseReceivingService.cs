@@ -110,21 +110,20 @@ namespace Com.BribeRa.VideoChat.Droid.Notifications
             PendingIntent pendingIntent = PendingIntent.GetActivity(this, notificationId, 
                 intent, PendingIntentFlags.CancelCurrent);
 
-            Intent intent2 = null;
-            intent2 = new Intent(this, typeof(MainActivity));
-            intent2.AddFlags(ActivityFlags.ClearTop);
-            intent2.PutExtra(CallId, hash);
-            intent2.PutExtra("notification_id", notificationId);
+            Intent answerIntent = new Intent(this, typeof(MainActivity));
+            answerIntent.AddFlags(ActivityFlags.ClearTop);
+            answerIntent.PutExtra(CallId, hash);
+            answerIntent.PutExtra("notification_id", notificationId);
 
-            PendingIntent pendingIntent2 = PendingIntent.GetActivity(this, notificationId, 
-                intent2, PendingIntentFlags.OneShot);
+            PendingIntent answerPendingIntent = PendingIntent.GetActivity(this, notificationId, 
+                answerIntent, PendingIntentFlags.OneShot);
 
             PendingIntent dismissIntent = NotificationActivity.GetDismissIntent(notificationId, this);
 
             var answerAction = new NotificationCompat.Action.Builder(
                 Resource.Drawable.ic_call_notification_build_android,
                 Resources.GetString(Resource.String.call_notification_open_button),
-                pendingIntent2)
+                answerPendingIntent)
                 .Build();
 
             var rejectAction = new NotificationCompat.Action.Builder(

@@ -8,6 +8,7 @@ using Com.BribeRa.VideoChat.Services;
 using Xamarin.Forms;
 using SQLite;
 using Com.BribeRa.VideoChat.Analytics;
+using Com.BribeRa.VideoChat.Constants;
 using Xamarin.Essentials;
 
 
@@ -49,9 +50,9 @@ namespace Com.BribeRa.VideoChat.Database
             if (!Settings.DatabaseVersion.HasValue)
             {
                 AnalyticsHelper.JustLog("DatabaseCreatedFirstTime");
-                Settings.DatabaseVersion = 19;
+                Settings.DatabaseVersion = SqlDatabase.DatabaseVersion;
             }
-            else if (Settings.DatabaseVersion.HasValue && Settings.DatabaseVersion < 19)
+            else if (Settings.DatabaseVersion.HasValue && Settings.DatabaseVersion < SqlDatabase.DatabaseVersion)
             {
                 UpgradeDatabase();
                 SecureStorage.RemoveAll(); // Remove saved credentials
@@ -85,7 +86,7 @@ namespace Com.BribeRa.VideoChat.Database
 
                 connection.CreateTable<CallHistory>();
 
-                Settings.DatabaseVersion = 19;
+                Settings.DatabaseVersion = SqlDatabase.DatabaseVersion;
             }
         }
 

@@ -181,7 +181,7 @@ namespace Com.BribeRa.VideoChat.Models
         {
             unchecked
             {
-                int hash = (int)13 * 7;
+                int hash = 13 * 7;
                 hash += this.Id.GetHashCode();
                 return hash;
             }

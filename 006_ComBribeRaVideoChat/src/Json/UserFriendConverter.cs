@@ -19,13 +19,13 @@ namespace Com.BribeRa.VideoChat.Json
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var call = base.ReadJson(reader, objectType, existingValue, serializer) as UserFriend;
-            if (call != null)
+            var friend = base.ReadJson(reader, objectType, existingValue, serializer) as UserFriend;
+            if (friend != null)
             {
-                call.FlattenJson();
+                friend.FlattenJson();
             }
 
-            return call;
+            return friend;
         }
     }
 }

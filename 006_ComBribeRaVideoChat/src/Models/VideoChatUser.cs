@@ -188,11 +188,11 @@ namespace Com.BribeRa.VideoChat.Models
 
             // A null or non-user object returns false. Any VideoChatUser with the same Id is
             // equal, whatever its other fields hold.
-            var objAsModelStatus = obj as VideoChatUser;
-            if (objAsModelStatus == null)
+            var objAsUser = obj as VideoChatUser;
+            if (objAsUser == null)
                 return false;
 
-            return Id.Equals(objAsModelStatus.Id);
+            return Id.Equals(objAsUser.Id);
         }
 
         /// <summary>

@@ -60,10 +60,10 @@ namespace Com.BribeRa.VideoChat.Models.Core
 		{
 			// Both the new and the old item are the same object, at the index of its first
 			// occurrence found by IndexOf.
-			NotifyCollectionChangedEventArgs a =
+			NotifyCollectionChangedEventArgs args =
 			new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender,
 			sender, IndexOf((T)sender));
-			OnCollectionChanged(a);
+			OnCollectionChanged(args);
 		}
 	}
 }

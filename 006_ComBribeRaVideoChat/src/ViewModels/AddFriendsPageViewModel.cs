@@ -212,10 +212,10 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 }
                 else
                 {
-                    FriendRequest tmp = SentFriendRequests.Find(x => x.Id == requestId);
-                    if (tmp != null)
+                    FriendRequest request = SentFriendRequests.Find(x => x.Id == requestId);
+                    if (request != null)
                     {
-                        SentFriendRequests.Remove(tmp);
+                        SentFriendRequests.Remove(request);
                     }
                     OnPropertyChanged(nameof(HasSentFriendRequests));
                     OnPropertyChanged(nameof(SentFriendRequestCount));

@@ -134,12 +134,12 @@ namespace Com.BribeRa.VideoChat.ViewModels
             }
 
             var guid = Guid.NewGuid();
-            string uri = guid.ToString();
+            string roomName = guid.ToString();
 
             var parameters = new[]
             {
                 new System.Collections.Generic.KeyValuePair<string, string>("ownerId", VideoChatApp.VcUser.Id.ToString()),
-                new System.Collections.Generic.KeyValuePair<string, string>("name", uri),
+                new System.Collections.Generic.KeyValuePair<string, string>("name", roomName),
                 new System.Collections.Generic.KeyValuePair<string, string>("type", history.CallType)
             };
 

@@ -62,8 +62,8 @@ namespace Com.BribeRa.VideoChat.ViewModels
         /// <param name="user">User.</param>
         public void ChatWithContact(Models.VideoChatUser user)
         {
-            string cId = Database.RetrieveDirectMessageChatRoomId(user.Id);
-            ChatRoom = ChatRoomsPageViewModel.GetChatRoom(cId);
+            string chatRoomId = Database.RetrieveDirectMessageChatRoomId(user.Id);
+            ChatRoom = ChatRoomsPageViewModel.GetChatRoom(chatRoomId);
             if (ChatRoom == null)
             {
                 ChatRoom = new Models.ChatRoom();
@@ -152,13 +152,13 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
         public async System.Threading.Tasks.Task ArchiveConversation()
         {
-            var request = await Put<WebServiceError>(
+            var response = await Put<WebServiceError>(
                 string.Format(WebServices.PutChatRoomArchive, ChatRoom.Id),
                 new KeyValuePair<string, string>[0]);
 
             // Archive in Db once the server has
-            if (request.IsError)
-                VideoChatApp.Error(request.Message);
+            if (response.IsError)
+                VideoChatApp.Error(response.Message);
             else
                 Database.ArchiveChatRoom(ChatRoom.Id, true);
         }
@@ -220,23 +220,23 @@ namespace Com.BribeRa.VideoChat.ViewModels
             fields.Add(new KeyValuePair<string, string>("members",
                 JsonConvert.SerializeObject(ChatRoom.Participants.Select(x => x.Id).ToList())));
 
-            var request = await Post<
+            var chatRoom = await Post<
                 Models.ChatRoom>(
                 WebServices.PostChatRoom,
                 fields.ToArray());
 
-            if (!request.IsError)
+            if (!chatRoom.IsError)
             {
-                ChatRoom.Id = request.Id;
-                ChatRoom.Name = request.Name;
-                ChatRoom.Created = request.Created;
-                ChatRoom.OwnerId = request.OwnerId;
-                ChatRoom.RoomType = request.RoomType;
+                ChatRoom.Id = chatRoom.Id;
+                ChatRoom.Name = chatRoom.Name;
+                ChatRoom.Created = chatRoom.Created;
+                ChatRoom.OwnerId = chatRoom.OwnerId;
+                ChatRoom.RoomType = chatRoom.RoomType;
 
                 VideoChatApp.SubscribeToGroupChatRoom(ChatRoom.Id);
                 foreach (var participant in ChatRoom.Participants)
                     participant.ChatRoomId = ChatRoom.Id;
-                ChatRoom.Participants.Add(new Models.ChatRoomParticipant(request.Id, VcUser));
+                ChatRoom.Participants.Add(new Models.ChatRoomParticipant(chatRoom.Id, VcUser));
                 ChatRoomsPageViewModel.AddChatRoom(ChatRoom);
                 Database.SaveChatRoom(ChatRoom);
                 ConversationCreated?.Invoke();
@@ -247,7 +247,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             }
 
             IsLoading = false;
-            return request.IsError;
+            return chatRoom.IsError;
         }
 
         public async System.Threading.Tasks.Task CreateDirectVideoChat(bool audioOnly = false)
@@ -264,19 +264,19 @@ namespace Com.BribeRa.VideoChat.ViewModels
                     new KeyValuePair<string, string>("name", roomName),
                     new KeyValuePair<string, string>("type", audioOnly ? "AO" : "N")
                 };
-                var request =
+                var room =
                     await Post<Models.VideoChatRoom>(
                         WebServices.PostRoom, fields);
 
-                if (request.IsError)
+                if (room.IsError)
                 {
-                    VideoChatApp.Error(request.Message);
+                    VideoChatApp.Error(room.Message);
                 }
                 else
                 {
                     VideoChatApp.SocketServer.Emit("send",
-                        new DirectCallEvent(other.Id, request).ToJObject());
-                    ((VideoChatApp)Application.Current).StartVideoChatNew(request, true, other.DisplayName);
+                        new DirectCallEvent(other.Id, room).ToJObject());
+                    ((VideoChatApp)Application.Current).StartVideoChatNew(room, true, other.DisplayName);
                 }
             }
 

@@ -34,16 +34,16 @@ namespace Com.BribeRa.VideoChat.ViewModels
             }
         }
 
-        private bool pRoom;
+        private bool personalizedRoom;
         public bool EnablePersonalizedRoom
         {
             get
             {
-                return pRoom;
+                return personalizedRoom;
             }
             set
             {
-                pRoom = value;
+                personalizedRoom = value;
                 OnPropertyChanged(nameof(EnablePersonalizedRoom));
             }
         }

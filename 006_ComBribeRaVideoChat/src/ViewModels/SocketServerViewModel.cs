@@ -29,10 +29,10 @@ namespace Com.BribeRa.VideoChat.ViewModels
         public async Task<VideoChatRoom> FindRoomFromId(string roomId)
         {
             IsLoading = true;
-            var getRoom = await Get<VideoChatRoom>(string.Format(WebServices.GetRoom, roomId), "FindRoomFromId");
-            if (getRoom == null || getRoom.IsError)
+            var room = await Get<VideoChatRoom>(string.Format(WebServices.GetRoom, roomId), "FindRoomFromId");
+            if (room == null || room.IsError)
             {
-                if (getRoom != null && getRoom.Code == 403)
+                if (room != null && room.Code == 403)
                 {
                     VideoChatApp.Error(AppResources.RoomRequiresPassword);
                 } else
@@ -44,7 +44,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             } else
             {
                 IsLoading = false;
-                return getRoom;
+                return room;
             }
         }
 

@@ -133,8 +133,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                 calleeName = history.CallerName;
             }
 
-            var guid = Guid.NewGuid();
-            string roomName = guid.ToString();
+            string roomName = Guid.NewGuid().ToString();
 
             var parameters = new[]
             {

@@ -93,8 +93,7 @@ public class FriendInfoPageViewModel : VideoChatWebServiceViewModel
     public async Task CreateDirectVideoChat(bool audioOnly = false)
     {
         IsLoading = true;
-        var callId = Guid.NewGuid();
-        var callIdString = callId.ToString();
+        var callIdString = Guid.NewGuid().ToString();
         KeyValuePair<string, string>[] properties = new KeyValuePair<string, string>[]
         {
             new KeyValuePair<string, string>("ownerId", VideoChatApp.VcUser.Id.ToString()),

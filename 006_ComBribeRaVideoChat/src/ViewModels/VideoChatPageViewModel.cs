@@ -76,8 +76,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
                                                                                             new System.Collections.Generic.KeyValuePair<string, string>("deviceId", deviceId),
                                                                                             new System.Collections.Generic.KeyValuePair<string, string>("clientId", clientId)
             };
-            var openTokTokenCreate = await Post<OpenTokToken>(string.Format(WebServices.PostLiveSwitchRegisterToken, meetingHash), keyValues, "GetLiveSwitchRegisterToken");
-            return openTokTokenCreate;
+            return await Post<OpenTokToken>(string.Format(WebServices.PostLiveSwitchRegisterToken, meetingHash), keyValues, "GetLiveSwitchRegisterToken");
         }
 
         public void MuteAll()

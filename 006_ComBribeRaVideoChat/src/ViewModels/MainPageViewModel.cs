@@ -1,3 +1,4 @@
+using System.Net;
 using System.Threading.Tasks;
 
 using Com.BribeRa.VideoChat.Analytics;
@@ -32,7 +33,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
 
             if (room == null || room.IsError)
             {
-                if (room != null && room.Code == 403)
+                if (room != null && room.Code == (int)HttpStatusCode.Forbidden)
                 {
                     VideoChatApp.Error(AppResources.RoomRequiresPassword);
                 }

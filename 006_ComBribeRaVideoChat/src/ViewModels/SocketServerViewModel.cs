@@ -1,3 +1,4 @@
+using System.Net;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Com.BribeRa.VideoChat.Models;
@@ -32,7 +33,7 @@ namespace Com.BribeRa.VideoChat.ViewModels
             var room = await Get<VideoChatRoom>(string.Format(WebServices.GetRoom, roomId), "FindRoomFromId");
             if (room == null || room.IsError)
             {
-                if (room != null && room.Code == 403)
+                if (room != null && room.Code == (int)HttpStatusCode.Forbidden)
                 {
                     VideoChatApp.Error(AppResources.RoomRequiresPassword);
                 } else

@@ -166,11 +166,11 @@ namespace Com.BribeRa.VideoChat.Pages
                         await ListViewHeader.FadeTo(0, 250); // remove header
                         await layoutToRemove.FadeTo(0, 250);
                         var heightAnimation = new Animation(
-                            duration =>
+                            height =>
                             {
-                                if (duration >= 0)
+                                if (height >= 0)
                                 {
-                                    ListViewHeader.HeightRequest = duration;
+                                    ListViewHeader.HeightRequest = height;
                                 }
                             }, ListViewHeader.Height, 1, Easing.Linear);
                         heightAnimation.Commit(this, "the animation", 16, 250, null, (number, success2) =>
@@ -185,11 +185,11 @@ namespace Com.BribeRa.VideoChat.Pages
                     {
                         layoutToRemove.FadeTo(0, 250);
                         var heightAnimation = new Animation(
-                            duration =>
+                            height =>
                             {
-                                if (duration >= 0)
+                                if (height >= 0)
                                 {
-                                    layoutToRemove.HeightRequest = duration;
+                                    layoutToRemove.HeightRequest = height;
                                 }
                             }, layoutToRemove.Height, 1, Easing.Linear);
                         heightAnimation.Commit(this, "the animation", 16, 250, null, (number, success2) =>

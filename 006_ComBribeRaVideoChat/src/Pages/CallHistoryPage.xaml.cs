@@ -97,11 +97,11 @@ namespace Com.BribeRa.VideoChat.Pages
             }
             else
             {
-                ToolbarItems.Add(new ToolbarItem("", "ic_more_vert_white_24dp", showIosGroupChatOverflowMenu, ToolbarItemOrder.Primary));
+                ToolbarItems.Add(new ToolbarItem("", "ic_more_vert_white_24dp", showIosOverflowMenu, ToolbarItemOrder.Primary));
             }
         }
 
-        private async void showIosGroupChatOverflowMenu()
+        private async void showIosOverflowMenu()
         {
             string result = await DisplayActionSheet(null, AppResources.Cancel, AppResources.DeleteAll);
             if (Equals(AppResources.DeleteAll, result))
@@ -112,8 +112,8 @@ namespace Com.BribeRa.VideoChat.Pages
 
         private async void deleteAll()
         {
-            bool cancelDelete = await DisplayAlert(AppResources.DeleteAllTitle, AppResources.DeleteAllText, AppResources.Yes, AppResources.No);
-            if (cancelDelete)
+            bool confirmDelete = await DisplayAlert(AppResources.DeleteAllTitle, AppResources.DeleteAllText, AppResources.Yes, AppResources.No);
+            if (confirmDelete)
             {
                 ViewModel.DeleteAllCalls();
             }

@@ -59,8 +59,8 @@ namespace Com.BribeRa.VideoChat.Pages
         private bool validate()
         {
             bool newPasswordInvalid = NewPassword.Text?.Trim().Length > 0 && NewPassword?.Text.Trim().Length < 8;
-            bool confirmPasswordInvalid = object.Equals(NewPassword.Text?.Trim(), ConfirmNewPassword.Text?.Trim());
-            return !string.IsNullOrWhiteSpace(CurrentPassword.Text) && !newPasswordInvalid && confirmPasswordInvalid;
+            bool confirmPasswordMatches = object.Equals(NewPassword.Text?.Trim(), ConfirmNewPassword.Text?.Trim());
+            return !string.IsNullOrWhiteSpace(CurrentPassword.Text) && !newPasswordInvalid && confirmPasswordMatches;
         }
 
         private void setupToolbarItems()

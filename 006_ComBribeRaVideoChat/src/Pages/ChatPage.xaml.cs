@@ -39,7 +39,7 @@ namespace Com.BribeRa.VideoChat.Pages
         private bool attachmentPreview = false;
         private List<string> attachments = new List<string> ();
         private string direction;
-        private int PreviousItemId = -1;
+        private int PreviousItemIndex = -1;
         private System.Collections.Specialized.NotifyCollectionChangedEventHandler messagesChanged;
         private LeaveChatHandler leaveChat;
 
@@ -353,7 +353,7 @@ namespace Com.BribeRa.VideoChat.Pages
         private void scrollDirectionHandler (object sender, ItemVisibilityEventArgs e)
         {
             var items = ListMessages.ItemsSource as System.Collections.IList;
-            if (items.IndexOf (e.Item) > PreviousItemId)
+            if (items.IndexOf (e.Item) > PreviousItemIndex)
             {
                 direction = "Up";
             }
@@ -362,7 +362,7 @@ namespace Com.BribeRa.VideoChat.Pages
                 direction = "Down";
             }
 
-            PreviousItemId = items.IndexOf (e.Item);
+            PreviousItemIndex = items.IndexOf (e.Item);
         }
 
         private async void showIosGroupChatOverflowMenu()
@@ -602,10 +602,10 @@ namespace Com.BribeRa.VideoChat.Pages
             preview.ScaleTo (0);
             await preview.FadeTo (0.0);
 
-            Animation animation = new Animation (delegate (double duration) {
-                if (duration >= 0)
+            Animation animation = new Animation (delegate (double width) {
+                if (width >= 0)
                 {
-                    preview.WidthRequest = duration;
+                    preview.WidthRequest = width;
                 }
             }, preview.Width, 1);
 
@@ -762,12 +762,12 @@ namespace Com.BribeRa.VideoChat.Pages
         private void ShowAttachmentsLayout(int start , int finish) {
 
             Animation animation = new Animation(
-           (double duration) =>
+           (double height) =>
            {
-               if(duration >= 0)
+               if(height >= 0)
                {
-                   EntryRow.Height = duration;
-                   GridEntry.HeightRequest = duration;
+                   EntryRow.Height = height;
+                   GridEntry.HeightRequest = height;
                }
            }, start, finish, Easing.Linear);
 
@@ -780,12 +780,12 @@ namespace Com.BribeRa.VideoChat.Pages
 
         private void HideAttachmentsLayout(int start , int finish) {
             Animation animation = new Animation(
-            (double duration) =>
+            (double height) =>
             {
-                if (duration >= 0)
+                if (height >= 0)
                 {
-                    EntryRow.Height = duration;
-                    GridEntry.HeightRequest = duration;
+                    EntryRow.Height = height;
+                    GridEntry.HeightRequest = height;
                 }
             }, start, finish, Easing.Linear);
 
@@ -803,11 +803,11 @@ namespace Com.BribeRa.VideoChat.Pages
             FullSizePreview.IsVisible = true;
 
             Animation animation = new Animation(
-            (double duration) =>
+            (double opacity) =>
             {
-                if (duration >= 0)
+                if (opacity >= 0)
                 {
-                    FullSizePreview.Opacity = duration;
+                    FullSizePreview.Opacity = opacity;
                 }
             }, 0, 1, Easing.Linear);
 
@@ -817,11 +817,11 @@ namespace Com.BribeRa.VideoChat.Pages
         private void hideImagePreview()
         {
             Animation animation = new Animation(
-            (double duration) =>
+            (double opacity) =>
             {
-                if (duration >= 0)
+                if (opacity >= 0)
                 {
-                    FullSizePreview.Opacity = duration;
+                    FullSizePreview.Opacity = opacity;
                 }
             }, 1, 0, Easing.Linear);
 

@@ -83,7 +83,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
             foreach (var each in ViewModel.PendingFriendRequests)
             {
-                StackLayout s = new StackLayout
+                StackLayout newLayout = new StackLayout
                 {
                     Padding = 0,
                     Spacing = 8,
@@ -91,7 +91,7 @@ namespace Com.BribeRa.VideoChat.Pages
                     Orientation = StackOrientation.Horizontal
                 };
 
-                ProfileImage i = new ProfileImage
+                ProfileImage image = new ProfileImage
                 {
                     HorizontalOptions = LayoutOptions.Start,
                     Margin = new Thickness(0, 0, 8, 0),
@@ -104,15 +104,15 @@ namespace Com.BribeRa.VideoChat.Pages
                 
                 if (Device.RuntimePlatform == Device.Android)
                 {
-                    i.HeightRequest = 55;
-                    i.WidthRequest = 55;
-                    i.Radius = 55;
+                    image.HeightRequest = 55;
+                    image.WidthRequest = 55;
+                    image.Radius = 55;
                 }
                 else
                 {
-                    i.HeightRequest = 45;
-                    i.WidthRequest = 45;
-                    i.Radius = 45;
+                    image.HeightRequest = 45;
+                    image.WidthRequest = 45;
+                    image.Radius = 45;
                 }
 
                 Label name = new Label
@@ -158,14 +158,14 @@ namespace Com.BribeRa.VideoChat.Pages
 
                 declineIcon.GestureRecognizers.Add(tapDecline);
 
-                s.Children.Add(i);
-                s.Children.Add(name);
-                s.Children.Add(acceptIcon);
-                s.Children.Add(declineIcon);
+                newLayout.Children.Add(image);
+                newLayout.Children.Add(name);
+                newLayout.Children.Add(acceptIcon);
+                newLayout.Children.Add(declineIcon);
 
-                FriendRequestLayouts[each.Id] = s;
+                FriendRequestLayouts[each.Id] = newLayout;
 
-                SentFriendsContainer.Children.Add(s);
+                SentFriendsContainer.Children.Add(newLayout);
             }
         }
 

@@ -23,7 +23,7 @@ namespace Com.BribeRa.VideoChat.Shared.Cells
     /// Id of the viewing user. It is compared with participant ids to find the other person in a
     /// direct message, and with the room's OwnerId to decide whether edit and delete are offered.
     /// </summary>
-    private int OwnerId;
+    private int ViewerId;
 
     private ProfileImage Image;
     private Label Name;
@@ -44,9 +44,9 @@ namespace Com.BribeRa.VideoChat.Shared.Cells
     /// Leaves DeleteHandler, EditHandler and ArchiveHandler null and sets UnArchiveHandler, so
     /// OnBindingContextChanged offers the restore action alone.
     /// </summary>
-    public ChatRoomViewCell(int ownerId, EventHandler unarchiveHandler)
+    public ChatRoomViewCell(int viewerId, EventHandler unarchiveHandler)
     {
-      OwnerId = ownerId;
+      ViewerId = viewerId;
       UnArchiveHandler = unarchiveHandler;
       buildCell();
     }
@@ -55,9 +55,9 @@ namespace Com.BribeRa.VideoChat.Shared.Cells
     /// Leaves UnArchiveHandler null, which makes OnBindingContextChanged offer archive and, for
     /// owned rooms, edit and delete.
     /// </summary>
-    public ChatRoomViewCell(int ownerId, EventHandler deleteHandler, EventHandler editHandler, EventHandler archiveHandler)
+    public ChatRoomViewCell(int viewerId, EventHandler deleteHandler, EventHandler editHandler, EventHandler archiveHandler)
     {
-      OwnerId = ownerId;
+      ViewerId = viewerId;
       DeleteHandler = deleteHandler;
       EditHandler = editHandler;
       ArchiveHandler = archiveHandler;
@@ -134,10 +134,10 @@ namespace Com.BribeRa.VideoChat.Shared.Cells
         if (item.DirectMessage == true)
         {
           Image.BackgroundColor = Color.Transparent;
-          // The other user is the first participant whose Id differs from OwnerId. If no
+          // The other user is the first participant whose Id differs from ViewerId. If no
           // participant qualifies, otherUser is null: OnlineStatus keeps its last value while the
           // picture and initials become null.
-          var otherUser = item.Participants.Where(x => object.Equals(x.Id, OwnerId) == false).FirstOrDefault();
+          var otherUser = item.Participants.Where(x => object.Equals(x.Id, ViewerId) == false).FirstOrDefault();
           if (otherUser != null)
           {
             Image.OnlineStatus = otherUser.Online;
@@ -237,7 +237,7 @@ namespace Com.BribeRa.VideoChat.Shared.Cells
           ContextActions.Add(archive);
 
           // Edit and delete are offered only when the room's OwnerId equals the viewer's id.
-          if (object.Equals(OwnerId, item.OwnerId))
+          if (object.Equals(ViewerId, item.OwnerId))
           {
             var edit = new MenuItem { Text = Resources.AppResources.Edit, Icon = "ic_edit_white_24dp" };
             edit.SetBinding(MenuItem.CommandParameterProperty, new Binding("."));

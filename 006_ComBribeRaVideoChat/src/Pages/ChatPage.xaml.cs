@@ -393,7 +393,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
             items.Add (AppResources.ViewGallery);
 
-            string action = null;
+            string action;
             if (ViewModel.CanLeave)
             {
                 action = await DisplayActionSheet (null,
@@ -735,8 +735,8 @@ namespace Com.BribeRa.VideoChat.Pages
         /// </summary>
         private void toggleAttachmentLayout()
         {
-            int initialHeight = 0;
-            int finalHeight = 0;
+            int initialHeight;
+            int finalHeight;
 
             if (Device.RuntimePlatform.Equals(Device.Android))
             {
@@ -947,7 +947,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
             //placeholder text for chat entry field
             const string message = "ChatPlaceholder";
-            EntryMessage.Placeholder = (string)((IMarkupExtension)new TranslateExtension { Text = message }).ProvideValue(null);
+            EntryMessage.Placeholder = (string)new TranslateExtension { Text = message }.ProvideValue(null);
             EntryMessage.Effects.Add(new EntryStyleEffect());
             AttachButtonContainer.Children.Add(EntryMessage);
 

@@ -134,7 +134,7 @@ namespace Com.BribeRa.VideoChat.Pages
         {
             if (CroppedImagePath != null)
             {
-                string newPath = "";
+                string newPath;
                 
                 try
                 {

@@ -92,7 +92,7 @@ namespace Com.BribeRa.VideoChat
 				};
 				if ("iOS".Equals(Device.RuntimePlatform))
 				{
-					nav.BarBackgroundColor = Color.FromHex("#F9F9F9");
+					nav.BarBackgroundColor = Color.FromHex(BribeRaVideoChatTheme.IosToolbarColor);
 					nav.BarTextColor = ThemeHelper.Theme.AccentColor;
 				}
 				else

@@ -22,7 +22,7 @@ namespace Com.BribeRa.VideoChat.Pages
         {
             if ("iOS".Equals(Device.RuntimePlatform))
             {
-                BarBackgroundColor = Color.FromHex("#F9F9F9");
+                BarBackgroundColor = Color.FromHex(BribeRaVideoChatTheme.IosToolbarColor);
                 BarTextColor = ThemeHelper.Theme.AccentColor;
             }
         }

@@ -127,14 +127,14 @@ namespace Com.BribeRa.VideoChat.Pages
             initialized = true;
             if(await setupLocalStream() && ViewModel.DirectCall)
             {
-				ConnectionTimer = new Timer(_ => TimerCallback(), null, CallTimeoutInMillis, -1);
+				ConnectionTimer = new Timer(_ => TimerCallback(), null, CallTimeoutInMillis, Timeout.Infinite);
                 ViewModel.RefreshRoomMembers();
             }
         }
 
 		private void TimerCallback()
 		{
-			ConnectionTimer?.Change(-1, -1);
+			ConnectionTimer?.Change(Timeout.Infinite, Timeout.Infinite);
 			if (ViewModel.ShowCalling)
 			{
 				Device.BeginInvokeOnMainThread(() => {
@@ -260,7 +260,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
                 if (ConnectionTimer != null)
                 {
-                    ConnectionTimer.Change(-1, -1);
+                    ConnectionTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     ConnectionTimer = null;
                 }
 
@@ -289,7 +289,7 @@ namespace Com.BribeRa.VideoChat.Pages
 
                 if (ConnectionTimer != null)
                 {
-                    ConnectionTimer.Change(-1, -1);
+                    ConnectionTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     ConnectionTimer = null;
                 }
 

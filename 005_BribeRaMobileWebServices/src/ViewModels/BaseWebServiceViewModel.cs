@@ -147,7 +147,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -163,7 +163,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -258,7 +258,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(result.Message))
                                 {
-                                    result.Code = 500;
+                                    result.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Code = result.Code;
@@ -272,7 +272,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                     AnalyticsHelper.Report(caller + "Exception", e);
 
                     //web request failed, set a 500 code so we can handle it, if necessary
-                    responseWrapper.Code = 500;
+                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -376,7 +376,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -392,7 +392,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -522,7 +522,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                         }
                                         if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                         {
-                                            responseWrapper.Code = 500;
+                                            responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                         }
 
                                         responseWrapper.Result = new T();
@@ -540,7 +540,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -669,7 +669,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                         }
                                         if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                         {
-                                            responseWrapper.Code = 500;
+                                            responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                         }
 
                                         responseWrapper.Result = new T();
@@ -687,7 +687,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -781,7 +781,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -797,7 +797,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -901,7 +901,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(result.Message))
                                 {
-                                    result.Code = 500;
+                                    result.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Code = result.Code;
@@ -915,7 +915,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                     AnalyticsHelper.Report(caller + "Exception", e);
 
                     //web request failed, set a 500 code so we can handle it, if necessary
-                    responseWrapper.Code = 500;
+                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -1025,7 +1025,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -1041,7 +1041,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -1135,7 +1135,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -1151,7 +1151,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -1245,7 +1245,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(result.Message))
                                 {
-                                    result.Code = 500;
+                                    result.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Code = result.Code;
@@ -1259,7 +1259,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                     AnalyticsHelper.Report(caller + "Exception", e);
 
                     //web request failed, set a 500 code so we can handle it, if necessary
-                    responseWrapper.Code = 500;
+                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
@@ -1358,7 +1358,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
                                 }
                                 if (String.IsNullOrWhiteSpace(responseWrapper.Message))
                                 {
-                                    responseWrapper.Code = 500;
+                                    responseWrapper.Code = (int)HttpStatusCode.InternalServerError;
                                 }
 
                                 responseWrapper.Result = new T();
@@ -1374,7 +1374,7 @@ namespace BribeRa.Mobile.WebServices.ViewModels
 
                     //web request failed, set an empty result so we can handle a 500 response, if necessary
                     responseWrapper.Result = new T();
-                    responseWrapper.Result.Code = 500;
+                    responseWrapper.Result.Code = (int)HttpStatusCode.InternalServerError;
                 }
             }
             else
